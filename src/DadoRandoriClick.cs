@@ -48,8 +48,8 @@ public class DadoRandoriClick : MonoBehaviour, IPointerDownHandler
         // Verifica se deste q está dentro da Área do Dado
         if (!GameBoard.Instancia.isRepondendo())
         {
-            GameManager.Instancia.SetMsg(false);
-            GameManager.Instancia.SetMsg(false);
+            GameManager.Instancia.SetMsg(false, "");
+            GameManager.Instancia.SetMsg(false, "");
 
             if (eventData.hovered.ToList().FindIndex(x => x.name.Contains("Dado01")) != -1 && !Randori.Instancia.dado01ok)
             {

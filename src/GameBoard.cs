@@ -755,7 +755,7 @@ public class GameBoard : MonoBehaviourPunCallbacks
     {
         this.photonView.RPC("SetProximoRPC", RpcTarget.All);
         var atorAtual = (int)PhotonNetwork.LocalPlayer.CustomProperties["ID"];
-        CardManager.Instancia.SetCard(false);
+        CardManager.Instancia.SetCard(false, 0);
         if (!GameManager.Instancia.isRandori)
         {
             // A player ending a turn on a "?" tile is sent back to the start before the turn

@@ -164,6 +164,7 @@ public class CardManager : MonoBehaviourPunCallbacks
     {
         TxtCategoria.text = categoria;
         TxtClasse.text = classeAux;
+        StatManager.Instancia.SetStatCard(idf, categoria, classeAux);
 
         CarregarCardRPC(idf);
     }

@@ -172,7 +172,7 @@ public class GameBoard : MonoBehaviourPunCallbacks
     {
         int atorNew = (int)PhotonNetwork.LocalPlayer.CustomProperties["ID"];
         this.MeuNome.text = GameManager.Instancia.GetNome(atorNew);
-        this.MeuAvatar.GetComponent<Image>().sprite = Resources.Load<Sprite>(GestorDeRede.Instancia.GetAvatarFile(atorNew));
+        this.MeuAvatar.GetComponent<Image>().sprite = Resources.Load<Sprite>(GestorDeRede.Instancia.GetAvatar(atorNew));
         GameManager.Instancia.jogadorAtual = 1;
 
         SetJudocaPosInicio(0);

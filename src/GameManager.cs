@@ -429,7 +429,7 @@ public class GameManager : MonoBehaviourPunCallbacks
 			jogadorAtual++;
 
 			if (jogadorAtual > PhotonNetwork.PlayerList.Length) {
-				jogadorAtual = (int)PhotonNetwork.PlayerList.First ().CustomProperties ["ID"];
+				jogadorAtual = PhotonNetwork.PlayerList.First ().ActorNumber;
 			}
 
             photonView.RPC("ProximoJogadorRPC", RpcTarget.All, jogadorAtual);

@@ -557,14 +557,6 @@ public class GestorDeRede : MonoBehaviourPunCallbacks
     }
     public void ComecaJogo(string nomeCena, bool first, bool emAndamento = false)
     {
-        var qdejog = PhotonNetwork.LocalPlayer.ActorNumber; 
-        // Actor numbers above 4 use the player count instead.
-        if (qdejog > 4) qdejog = PhotonNetwork.PlayerList.Length; 
-
-        Hashtable num = new Hashtable();
-        num.Add("ID", qdejog);
-        PhotonNetwork.PlayerList[qdejog-1].CustomProperties = num;
-
 		if (PhotonNetwork.LocalPlayer.ActorNumber == 1)
         {
             Hashtable GameOn = new Hashtable();
@@ -577,7 +569,7 @@ public class GestorDeRede : MonoBehaviourPunCallbacks
         if (emAndamento)
         {
             this.EmAndamento = emAndamento;
-            PhotonNetwork.LoadLevel(nomeCena);
+            ComecaJogoRPC(nomeCena, emAndamento);
         }
         else
             photonView.RPC("ComecaJogoRPC", RpcTarget.All, nomeCena, emAndamento);
@@ -601,7 +593,17 @@ public class GestorDeRede : MonoBehaviourPunCallbacks
 	[PunRPC]
 	void ComecaJogoRPC(string nomeCena, bool emAndamento) 
 	{
-        // emAndamento is not used here.
+        // emAndamento is not used here. Every client gives its own local player the "ID" that the
+        // game reads, and a new board starts from the area's full stock.
+        var qdejog = PhotonNetwork.LocalPlayer.ActorNumber; 
+        // Actor numbers above 4 use the player count instead.
+        if (qdejog > 4) qdejog = PhotonNetwork.PlayerList.Length; 
+
+        Hashtable num = new Hashtable();
+        num.Add("ID", qdejog);
+        PhotonNetwork.PlayerList[qdejog-1].CustomProperties = num;
+        SetCategorias(GetNomeSala());
+
         PhotonNetwork.LoadLevel(nomeCena);
     }
 

@@ -266,13 +266,13 @@ public class StatManager : MonoBehaviourPunCallbacks
         // Each score is faixa, ippon, wazari and shido joined, then "-" and the tatame at the
         // judoca's cell. For example 2,0,1,0 gives "2010-" plus the tatame. Judocas 1 to 4 are
         // always read.
-        dados.jogplacar01 = judoca.Faixa.ToString() + judoca.Ippon.ToString() + judoca.Wazari.ToString() + judoca.Shido.ToString() + "-"+GameBoard.Instancia.GetTatame(judoca.PosCol, judoca.PosLin);
+        dados.jogplacar01 = judoca.Faixa.ToString() + judoca.Ippon.ToString() + judoca.Wazari.ToString() + judoca.Shido.ToString() + "-"+GameBoard.Instancia.GetTatame(judoca.PosLin, judoca.PosCol);
         judoca = GameManager.Instancia.GetJudoca(2);
-        dados.jogplacar02 = judoca.Faixa.ToString() + judoca.Ippon.ToString() + judoca.Wazari.ToString() + judoca.Shido.ToString() + "-" + GameBoard.Instancia.GetTatame(judoca.PosCol, judoca.PosLin);
+        dados.jogplacar02 = judoca.Faixa.ToString() + judoca.Ippon.ToString() + judoca.Wazari.ToString() + judoca.Shido.ToString() + "-" + GameBoard.Instancia.GetTatame(judoca.PosLin, judoca.PosCol);
         judoca = GameManager.Instancia.GetJudoca(3);
-        dados.jogplacar03 = judoca.Faixa.ToString() + judoca.Ippon.ToString() + judoca.Wazari.ToString() + judoca.Shido.ToString() + "-" + GameBoard.Instancia.GetTatame(judoca.PosCol, judoca.PosLin);
+        dados.jogplacar03 = judoca.Faixa.ToString() + judoca.Ippon.ToString() + judoca.Wazari.ToString() + judoca.Shido.ToString() + "-" + GameBoard.Instancia.GetTatame(judoca.PosLin, judoca.PosCol);
         judoca = GameManager.Instancia.GetJudoca(4);
-        dados.jogplacar04 = judoca.Faixa.ToString() + judoca.Ippon.ToString() + judoca.Wazari.ToString() + judoca.Shido.ToString() + "-" + GameBoard.Instancia.GetTatame(judoca.PosCol, judoca.PosLin);
+        dados.jogplacar04 = judoca.Faixa.ToString() + judoca.Ippon.ToString() + judoca.Wazari.ToString() + judoca.Shido.ToString() + "-" + GameBoard.Instancia.GetTatame(judoca.PosLin, judoca.PosCol);
         dados.jogadorAtual = GameManager.Instancia.jogadorAtual;
         dados.data = DateTime.Now;
         _gbdados = JsonConvert.SerializeObject(dados);

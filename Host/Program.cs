@@ -37,6 +37,7 @@ public static class Host
             var resto = 1.0 / 30 - (relogio.Elapsed.TotalSeconds - inicio);
             if (resto > 0) Thread.Sleep(TimeSpan.FromSeconds(resto));
         }
+        Motor.Descarregar();
         return 0;
     }
 

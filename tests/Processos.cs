@@ -120,23 +120,100 @@ public class Jogador : Processo
         return int.Parse(Ultima("Dado (imagem): Images/dado0", marca).Substring("Dado (imagem): Images/dado0".Length));
     }
 
-    /// <summary>Clicks the arrow until the step counter reaches the dice, or the step is refused.</summary>
-    public void Andar(string seta, int passos)
+    static readonly string[] Grade =
     {
-        for (int i = 0; i < 16; i++)
+        "01 01 03 04 05 05 07 08", "02 02 03 04 06 06 07 08", "09 10 11 11 13 14 15 15", "09 10 12 12 13 14 16 16",
+        "17 17 19 20 21 21 23 24", "18 18 19 20 22 22 23 24", "25 26 27 27 29 30 31 31", "25 26 28 28 29 30 32 32",
+    };
+
+    public static string Peca(int lin, int col) => lin < 0 || col < 0 || lin > 7 || col > 7 ? null : "Tat" + Grade[lin].Split(' ')[col];
+
+    /// <summary>The fighter's cell, from the last status line ("Lin: 01 Col: 00" is row 0, off the board).</summary>
+    public (int lin, int col) Posicao()
+    {
+        var s = Ultima("Status: Lin: ");
+        return (int.Parse(s.Substring(13, 2)) - 1, int.Parse(s.Substring(21, 2)) - 1);
+    }
+
+    /// <summary>
+    /// Arrows that walk <paramref name="passos"/> new tiles from the fighter's cell, as PadClick
+    /// counts them, avoiding the given tiles (but ending on <paramref name="alvo"/> when given).
+    /// </summary>
+    public List<string> Rota(int passos, ISet<string> evitar = null, string alvo = null)
+    {
+        evitar ??= new HashSet<string>();
+        var (lin, col) = Posicao();
+        var inicio = Peca(lin, col);
+        var caminho = new HashSet<string>(inicio == null ? new[] { "Tat12", "Tat13", "Tat20", "Tat21" } : new[] { inicio });
+        var rota = new List<string>();
+        var setas = new[] { ("PadRight", 0, 1), ("PadDown", 1, 0), ("PadLeft", 0, -1), ("PadUp", -1, 0) };
+        bool Busca(int l, int c, string atual, int feitos)
         {
-            var marca = Executar("click " + seta);
-            var contagem = Linhas.LastOrDefault(l => l.StartsWith("Passos: "));
-            if (contagem == "Passos: " + passos || Linhas.Skip(marca).Any(l => l == "som: NO")) return;
+            if (feitos == passos) return alvo == null || atual == alvo;
+            if (rota.Count >= 14) return false;
+            foreach (var (seta, dl, dc) in setas)
+            {
+                var p = Peca(l + dl, c + dc);
+                if (p == null || (atual == null && dl != 0)) continue;
+                bool nova = p != atual;
+                if (nova && (caminho.Contains(p) || (evitar.Contains(p) && !(p == alvo && feitos + 1 == passos)))) continue;
+                if (!nova && rota.Count > 0 && Math.Abs(Array.FindIndex(setas, x => x.Item1 == rota[^1]) - Array.FindIndex(setas, x => x.Item1 == seta)) == 2) continue;
+                rota.Add(seta);
+                if (nova) caminho.Add(p);
+                if (Busca(l + dl, c + dc, p, feitos + (nova ? 1 : 0))) return true;
+                rota.RemoveAt(rota.Count - 1);
+                if (nova) caminho.Remove(p);
+            }
+            return false;
+        }
+        return Busca(lin, col, inicio, 0) ? rota : null;
+    }
+
+    /// <summary>Walks the dice's tiles (see Rota); returns the last tile.</summary>
+    public string Andar(int passos, ISet<string> evitar = null, string alvo = null)
+    {
+        var rota = Rota(passos, evitar, alvo) ?? throw new InvalidOperationException("sem rota de " + passos + " a partir de " + Posicao());
+        foreach (var seta in rota) Executar("click " + seta);
+        var (lin, col) = Posicao();
+        return Peca(lin, col);
+    }
+
+    /// <summary>Creates the area alone and starts: the first turn is the player's.</summary>
+    public static Jogador Solo(string nome = "Ana", int classe = 3)
+    {
+        var j = new Jogador(nome);
+        j.Area(true, classe: classe);
+        j.Esperar("PanelPrincipal/Comecar [mostra]");
+        j.Enviar("click Comecar");
+        j.Esperar("Rodape: SUA VEZ");
+        return j;
+    }
+
+    /// <summary>The four answers shown, as text or as images.</summary>
+    public void EsperarRespostas(int desde)
+    {
+        var fim = DateTime.Now.AddSeconds(30);
+        while (!Linhas.Skip(desde).Any(l => l == "CardResposta/Resposta04/Text [mostra]" || l == "CardResposta/Resposta04/Image [mostra]"))
+        {
+            if (DateTime.Now > fim) Esperar("CardResposta/Resposta04/Text [mostra]", desde, 0);
+            Thread.Sleep(50);
         }
     }
 
-    /// <summary>Waits for the answers and clicks the right one (or a wrong one).</summary>
-    public void Responder(bool certa, int desde)
+    /// <summary>A turn: dice, the walk, the card; returns where its output starts.</summary>
+    public int Jogada(ISet<string> evitar = null, string alvo = null)
     {
-        Esperar("CardResposta/Resposta04/Correto:", desde);
-        Thread.Sleep(1500);
-        var resposta = Enumerable.Range(1, 4).First(i => (Ultima("CardResposta/Resposta0" + i + "/Correto:", desde) == "CardResposta/Resposta0" + i + "/Correto: S") == certa);
+        var marca = Marca;
+        Andar(Dado(), evitar, alvo);
+        return marca;
+    }
+
+    /// <summary>Waits for the answers and clicks the right one (or a wrong one), after some seconds.</summary>
+    public void Responder(bool certa, int desde, int segundos = 0)
+    {
+        EsperarRespostas(desde);
+        Thread.Sleep(300 + 1000 * segundos);
+        var resposta = Enumerable.Range(1, 4).First(i => (Ultima("CardResposta/Resposta0" + i + "/Correto:") == "CardResposta/Resposta0" + i + "/Correto: S") == certa);
         Enviar("click Resposta0" + resposta);
     }
 }

@@ -127,7 +127,12 @@ namespace UnityEngine
     {
         bool _mute;
         public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1f;
+        float _volume = 1f;
+        public float volume
+        {
+            get => _volume;
+            set { if (_volume != value && loop && clip != null) Motor.Escrever("volume " + clip.name + ": " + value.ToString(System.Globalization.CultureInfo.InvariantCulture)); _volume = value; }
+        }
         public bool loop { get; set; }
         public bool isPlaying { get; private set; }
 

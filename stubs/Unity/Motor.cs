@@ -36,21 +36,36 @@ namespace UnityEngine
         public static GameObject Objeto(string nome) =>
             GameObject.Find(nome) ?? GameObject.Todos().FirstOrDefault(g => g.name == nome);
 
-        static readonly List<UI.Graphic> mudados = new List<UI.Graphic>();
+        static readonly List<object> pendentes = new List<object>();
 
         /// <summary>A text shows once a frame, with its last value.</summary>
-        internal static void Mudou(UI.Graphic g) { if (!mudados.Contains(g)) mudados.Add(g); }
+        internal static void Mudou(UI.Graphic g) { lock (pendentes) pendentes.Add(g); }
 
         internal static void CarregarCena(string nome) => cenaPendente = nome;
 
+        /// <summary>A line of this frame: the frame's lines come out in order at its end.</summary>
         public static void Escrever(string linha)
         {
-            lock (cenas) Saida(linha);
+            lock (pendentes) pendentes.Add(linha);
+        }
+
+        public static void Descarregar()
+        {
+            lock (pendentes)
+            {
+                var vistos = new HashSet<UI.Graphic>();
+                foreach (var p in pendentes)
+                {
+                    if (p is string linha) Saida(linha);
+                    else if (p is UI.Graphic g && !g.destroyed && vistos.Add(g)) foreach (var l in g.Mostrar()) Saida(l);
+                }
+                pendentes.Clear();
+            }
         }
 
         public static void Reiniciar()
         {
-            raizes.Clear(); componentes.Clear(); acordados.Clear(); iniciados.Clear(); rotinas.Clear(); mudados.Clear();
+            raizes.Clear(); componentes.Clear(); acordados.Clear(); iniciados.Clear(); rotinas.Clear(); pendentes.Clear();
             cenas.Clear(); cenaPendente = null; Encerrado = false; AntesDoUpdate = null; Object.manter.Clear();
         }
 
@@ -133,8 +148,7 @@ namespace UnityEngine
                 }
             foreach (var r in rotinas.ToList())
                 if (r.Pronta()) Avancar(r);
-            foreach (var g in mudados) if (!g.destroyed) foreach (var l in g.Mostrar()) Escrever(l);
-            mudados.Clear();
+            Descarregar();
             Time.time += 1f / 30f;
             Input.Limpar();
         }

@@ -1,0 +1,209 @@
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+/// <summary>Game jobs (scene Principal) through the hosts as players run them.</summary>
+public class JogoTests
+{
+    /// <summary>The server's data with AREA01's regular stock all in one category.</summary>
+    public static JObject Dados(string catqde = "0,32,0,0,0,0", string cfgVlrNum = "1")
+    {
+        var dados = Servidor.Dados();
+        dados["configuracoes"][0]["CfgVlrNum"] = cfgVlrNum;
+        var areas = JObject.Parse((string)dados["configuracoes"][2]["CfgVlrStr"]);
+        areas["areas"][0]["catqde"] = catqde;
+        dados["configuracoes"][2]["CfgVlrStr"] = areas.ToString();
+        return dados;
+    }
+
+    [Fact]
+    public void G1_a_G6_e_G22_tabuleiro_vez_dado_passos_carta_resposta_e_estatisticas()
+    {
+        using var servidor = new Servidor(Dados());
+        using var ana = Jogador.Solo();
+        // G1: 32 tatames, "?" nos quatro do meio, placar e avatar; a partida é registrada
+        Assert.Equal(28, ana.Linhas.Count(l => l.StartsWith("Tat") && l.EndsWith(": Fundamentos")));
+        Assert.All(new[] { "Tat12", "Tat13", "Tat20", "Tat21" }, t => Assert.Contains(t + ": ?", ana.Linhas));
+        Assert.Contains("Jogador_01/Nome: Ana", ana.Linhas);
+        Assert.Contains("Jogador_01/Classe: SENIOR", ana.Linhas);
+        Assert.Contains("MeuAvatar (imagem): Avatar/avatar01", ana.Linhas);
+        servidor.Esperar("stats: gamestat/create GbJudoca=[\"Ana\"]");
+        // G2: a vez
+        Assert.Contains("Dado [mostra]", ana.Linhas);
+        Assert.Contains("som: HAJIME", ana.Linhas);
+        // G3, G4: dado e passos até o valor
+        var marca = ana.Marca;
+        int dado = ana.Dado();
+        Assert.InRange(dado, 1, 6);
+        var tatame = ana.Andar(dado);
+        Assert.Contains("Passos: " + dado, ana.Linhas.Skip(marca));
+        // G5: a carta da categoria do tatame final, da classe do jogador
+        ana.Esperar("Card/Categoria: Fundamentos", marca);
+        ana.Esperar("Card/Classe: SENIOR", marca);
+        ana.Esperar("Card/SemImagem/Pergunta: ", marca);
+        // G6: certa e rápida dá ippon; o painel fecha em 3 s e a vez volta
+        ana.Responder(true, marca);
+        ana.Esperar("MsgPanel/Msg: IPPON", marca);
+        ana.Esperar("Jogador_01/Ippon/Ponto: 1", marca);
+        ana.Esperar("PointPanel/PointImage (imagem): Images/ippon", marca);
+        ana.Esperar("PointPanel [esconde]", marca);
+        ana.Esperar("Rodape: SUA VEZ", marca);
+        // G22: o detalhe da rodada e o placar
+        var det = servidor.Esperar("GbPonto=ippon");
+        Assert.Contains("GbCategoria=Fundamentos GbClasse=SENIOR", det);
+        Assert.Contains("GbDado=" + dado, det);
+        Assert.Contains("GbTatame=" + tatame, det);
+        Assert.Matches("GbCardIdf=[1-9]", det);
+        servidor.Esperar("\"jogplacar01\":\"1100-" + tatame);
+    }
+}
+
+/// <summary>Rules that the solo jobs rest on, each through a player's host.</summary>
+public class JogoSoloTests
+{
+    static readonly System.Collections.Generic.HashSet<string> Surpresa = new System.Collections.Generic.HashSet<string> { "Tat12", "Tat13", "Tat20", "Tat21" };
+
+    static int Jogada(Jogador ana)
+    {
+        ana.Esperar("Rodape: SUA VEZ", ana.Marca - 30);
+        return ana.Jogada(Surpresa);
+    }
+
+    static string Placar(Jogador j) => string.Join(" ", new[] { "Ippon", "Wazari", "Shido" }.Select(p => j.Ultima("Jogador_01/" + p + "/Ponto: ").Split(": ")[1]));
+
+    [Fact]
+    public void G6_G7_pontos_pelo_tempo_wazari_em_dobro_shido_em_triplo_e_tempo_esgotado()
+    {
+        using var servidor = new Servidor(JogoTests.Dados());
+        using var ana = Jogador.Solo();
+        var cartas = ana.Ultima("PainelPowerCards/CP01/Power01: ");
+        var marca = Jogada(ana);
+        ana.Responder(true, marca, 5);
+        ana.Esperar("MsgPanel/Msg: WAZARI", marca);
+        ana.Esperar("PointPanel/PointImage (imagem): Images/wazari", marca);
+        ana.Esperar("PointPanel [esconde]", marca);
+        Assert.Equal("0 1 0", Placar(ana));
+        Assert.NotEqual(cartas, ana.Ultima("PainelPowerCards/CP01/Power01: "));
+
+        marca = Jogada(ana);
+        ana.Responder(true, marca, 5);
+        ana.Esperar("PointPanel/PointImage (imagem): Images/ippon", marca);
+        ana.Esperar("PointPanel [esconde]", marca);
+        Assert.Equal("1 0 0", Placar(ana));
+
+        marca = Jogada(ana);
+        ana.Responder(false, marca);
+        ana.Esperar("MsgPanel/Msg: SHIDO", marca);
+        ana.Esperar("PointPanel [esconde]", marca);
+        Assert.Equal("1 0 1", Placar(ana));
+
+        // G7: sem resposta no tempo da classe (Sênior 7 s + 3), shido
+        marca = Jogada(ana);
+        ana.EsperarRespostas(marca);
+        ana.Esperar("MsgPanel/Msg: SHIDO", marca, 20);
+        ana.Esperar("PointPanel [esconde]", marca);
+        Assert.Equal("1 0 2", Placar(ana));
+
+        // O terceiro shido tira um ippon
+        marca = Jogada(ana);
+        ana.Responder(false, marca);
+        ana.Esperar("PointPanel [esconde]", marca);
+        Assert.Equal("0 0 0", Placar(ana));
+    }
+
+    [Fact]
+    public void G8_sorte_ou_reves_troca_o_resultado_da_resposta()
+    {
+        var dados = JogoTests.Dados("0,0,0,0,0,32");
+        ((JArray)dados["cartas"]).Where(c => (string)c["SorteReves"] != "" && (string)c["SorteReves"] != "shido").ToList().ForEach(c => c.Remove());
+        using var servidor = new Servidor(dados);
+        using var ana = Jogador.Solo();
+        var marca = Jogada(ana);
+        ana.Esperar("Card/SemImagem/Pergunta: Revés! Você levou um shido.", marca);
+        ana.Esperar("CardResposta/Resposta01/Text: Sorte ou Revés", marca);
+        ana.Responder(true, marca);
+        ana.Esperar("MsgPanel/Msg: SHIDO", marca);
+        ana.Esperar("Jogador_01/Shido/Ponto: 1", marca);
+    }
+
+    [Fact]
+    public void G9_promocoes_ate_a_faixa_preta_encerram_a_partida()
+    {
+        var dados = JogoTests.Dados("0,0,0,0,0,32");
+        ((JArray)dados["cartas"]).Where(c => (string)c["SorteReves"] != "" && (string)c["SorteReves"] != "promocao").ToList().ForEach(c => c.Remove());
+        using var servidor = new Servidor(dados);
+        using var ana = Jogador.Solo();
+        var faixas = new[] { "azul", "amarela", "laranja", "verde", "roxa", "marrom", "preta" };
+        foreach (var faixa in faixas)
+        {
+            var marca = Jogada(ana);
+            ana.Responder(true, marca);
+            ana.Esperar("PointPanel/PointImage (imagem): Images/Faixas/promocao" + faixa, marca);
+            ana.Esperar("som: OMEDETO", marca);
+            if (faixa != "preta") ana.Esperar("PointPanel [esconde]", marca);
+        }
+        ana.Esperar("GameOver [mostra]");
+        ana.Esperar("GameOver/Panel/Vencedor (imagem): Avatar/avatar01");
+        ana.Esperar("som: SOREMADE");
+        ana.Esperar("som: vencedor");
+        servidor.Esperar("stats: gamestat/updatedatafim GbIdf=1");
+    }
+
+    [Fact]
+    public void G14_G16_maita_encerra_o_movimento_e_mensagens_fecham_no_clique_e_no_Escape()
+    {
+        using var servidor = new Servidor(JogoTests.Dados());
+        using var ana = Jogador.Solo();
+        ana.Esperar("MsgPanel/Msg: Clique no DADO para jogar");
+        var marca = ana.Executar("click MsgPanel");
+        Assert.Contains("MsgPanel [esconde]", ana.Linhas.Skip(marca));
+        ana.Dado();
+        marca = ana.Executar("key Escape");
+        Assert.Contains("MsgPanel [esconde]", ana.Linhas.Skip(marca));
+        marca = ana.Executar("click Maita");
+        ana.Esperar("Card/Categoria: maita", marca);
+        ana.Esperar("Card/Classe: GERAL", marca);
+        ana.Responder(true, marca);
+        ana.Esperar("PointPanel [esconde]", marca);
+    }
+
+    [Fact]
+    public void G17_G18_G20_G21_som_volume_jogador_parado_novo_jogo_e_fechar()
+    {
+        using var servidor = new Servidor(JogoTests.Dados());
+        using var ana = Jogador.Solo();
+        // G17: o som desliga e religa; o volume da música fica para o próximo jogo
+        var marca = ana.Executar("click Som");
+        Assert.Contains("som mudo: fundo", ana.Linhas.Skip(marca));
+        ana.Dado();
+        Assert.DoesNotContain("som: DADO", ana.Linhas.Skip(marca));
+        marca = ana.Executar("click Som", "slide Volume 0.7");
+        Assert.Contains("som: fundo", ana.Linhas.Skip(marca));
+        Assert.Contains("volume fundo: 0.7", ana.Linhas.Skip(marca));
+        // G20: novo jogo, mais de uma vez, com tabuleiro novo e o volume guardado
+        for (int i = 0; i < 2; i++)
+        {
+            marca = ana.Executar("click NovoJogo");
+            ana.Esperar("Rodape: SUA VEZ", marca);
+            Assert.Equal(32, ana.Linhas.Skip(marca).Count(l => System.Text.RegularExpressions.Regex.IsMatch(l, "^Tat..: (Fundamentos|\\?)$")));
+            Assert.Contains("volume fundo: 0.7", ana.Linhas.Skip(marca));
+        }
+        // G18: sem jogar o dado em 20 s, a vez passa
+        marca = ana.Marca;
+        ana.Esperar("som: HAJIME", marca + 1, 30);
+        // G21: fechar
+        ana.Enviar("click Fechar");
+        ana.Esperar("Application.Quit");
+    }
+
+    [Fact]
+    public void G22_sem_SaveData_nada_e_enviado()
+    {
+        using var servidor = new Servidor(JogoTests.Dados(cfgVlrNum: "0"));
+        using var ana = Jogador.Solo();
+        var marca = Jogada(ana);
+        ana.Responder(true, marca);
+        ana.Esperar("PointPanel [esconde]", marca);
+        Assert.DoesNotContain(servidor.Linhas, l => l.StartsWith("stats:"));
+    }
+}

@@ -207,3 +207,24 @@ public class JogoSoloTests
         Assert.DoesNotContain(servidor.Linhas, l => l.StartsWith("stats:"));
     }
 }
+
+public class PowerCardTests
+{
+    [Fact]
+    public void G13_cartas_ativas_selecao_troca_e_tipo_de_luta()
+    {
+        using var servidor = new Servidor(JogoTests.Dados());
+        using var ana = Jogador.Solo();
+        ana.Esperar("PainelPowerCards/CP03/Power03: ");
+        var imagem = ana.Ultima("PainelPowerCards/CP02/Panel/ImgTecnicaCP02 (imagem): ");
+        var marca = ana.Executar("click CP02");
+        Assert.Contains("PainelPowerCards/CP02/imgSel [mostra]", ana.Linhas.Skip(marca));
+        marca = ana.Executar("click imgChange");
+        ana.Esperar("PainelPowerCards/CP02/Panel/ImgTecnicaCP02 (imagem): ", marca);
+        Assert.NotEqual(imagem, ana.Ultima("PainelPowerCards/CP02/Panel/ImgTecnicaCP02 (imagem): "));
+        marca = ana.Executar("click imgTipoRandori");
+        Assert.Contains("PainelPowerCards/CheckDado [mostra]", ana.Linhas.Skip(marca));
+        marca = ana.Executar("click imgTipoRandoriCard");
+        Assert.Contains("PainelPowerCards/CheckCard [mostra]", ana.Linhas.Skip(marca));
+    }
+}

@@ -189,13 +189,14 @@ public class Jogador : Processo
         return j;
     }
 
-    /// <summary>The four answers shown, as text or as images.</summary>
+    /// <summary>The four answers shown, as text or as images (each card's end clears them).</summary>
     public void EsperarRespostas(int desde)
     {
         var fim = DateTime.Now.AddSeconds(30);
-        while (!Linhas.Skip(desde).Any(l => l == "CardResposta/Resposta04/Text [mostra]" || l == "CardResposta/Resposta04/Image [mostra]"))
+        while (!Linhas.Skip(desde).Any(l => (l.StartsWith("CardResposta/Resposta04/Text: ") && l.Length > 30)
+            || (l.StartsWith("CardResposta/Resposta04/Image (imagem): ") && !l.EndsWith("Images/nenhuma"))))
         {
-            if (DateTime.Now > fim) Esperar("CardResposta/Resposta04/Text [mostra]", desde, 0);
+            if (DateTime.Now > fim) throw new TimeoutException("sem as respostas; últimas linhas:\n" + string.Join("\n", Linhas.Skip(Math.Max(desde, Linhas.Count - 40))));
             Thread.Sleep(50);
         }
     }
@@ -215,5 +216,35 @@ public class Jogador : Processo
         Thread.Sleep(300 + 1000 * segundos);
         var resposta = Enumerable.Range(1, 4).First(i => (Ultima("CardResposta/Resposta0" + i + "/Correto:") == "CardResposta/Resposta0" + i + "/Correto: S") == certa);
         Enviar("click Resposta0" + resposta);
+    }
+}
+
+/// <summary>Two players in one area, Ana the owner; the game started and Ana in turn.</summary>
+public class Dupla : IDisposable
+{
+    public readonly Servidor Servidor;
+    public readonly Jogador Ana, Bia;
+
+    public Dupla(JObject dados = null)
+    {
+        Servidor = new Servidor(dados);
+        Ana = new Jogador("Ana");
+        Bia = new Jogador("Bia");
+        Ana.Area(true, avatar: 2, classe: 3);
+        Ana.Esperar("PanelPrincipal/Comecar [mostra]");
+        Bia.Area(false, avatar: 4, classe: 3);
+        Ana.Esperar("GestorDeRede/Jogador02/Nick: 2 - Bia");
+        Ana.Enviar("click Comecar");
+        Ana.Esperar("Rodape: SUA VEZ");
+        Bia.Esperar("Rodape: Ana está jogando");
+    }
+
+    public static string Tatame(Jogador j) => Jogador.Peca(j.Posicao().lin, j.Posicao().col);
+
+    public void Dispose()
+    {
+        Ana.Dispose();
+        Bia.Dispose();
+        Servidor.Dispose();
     }
 }

@@ -123,8 +123,9 @@ namespace Photon.Pun
 
         internal static void EnviarRPC(GameObject view, string metodo, RpcTarget alvo, object[] args)
         {
-            if (alvo != RpcTarget.Others) Executar(view, metodo, args);
+            // Sent first, then run here: the RPCs that it sends while it runs follow it.
             Enviar(new JObject { ["op"] = "rpc", ["view"] = view.name, ["metodo"] = metodo, ["buffer"] = alvo == RpcTarget.AllBuffered, ["args"] = new JArray(args.Select(Valor.Codificar)) });
+            if (alvo != RpcTarget.Others) Executar(view, metodo, args);
         }
 
         static void Executar(GameObject view, string metodo, object[] args)

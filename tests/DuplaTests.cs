@@ -1,0 +1,173 @@
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+/// <summary>Game jobs with two players' hosts.</summary>
+public class DuplaTests
+{
+    static readonly string[] Surpresas = { "Tat12", "Tat13", "Tat20", "Tat21" };
+
+    /// <summary>The player in turn walks and answers right; returns where the turn's output starts.</summary>
+    static int Turno(Jogador j, Jogador outro, string alvo = null)
+    {
+        var evitar = new HashSet<string>(Surpresas) { Dupla.Tatame(outro) ?? "" };
+        var marca = j.Marca;
+        int dado = j.Dado();
+        if (alvo != null && j.Rota(dado, evitar, alvo) != null) { j.Andar(dado, evitar, alvo); return marca; }
+        j.Andar(dado, evitar);
+        j.Responder(true, marca);
+        j.Esperar("PointPanel [esconde]", marca);
+        outro.Esperar("Rodape: SUA VEZ", marca == 0 ? 0 : outro.Marca - 60);
+        return marca;
+    }
+
+    [Fact]
+    public void G6_G10_G15_vez_volta_ao_primeiro_tatame_surpresa_e_chat()
+    {
+        using var dupla = new Dupla(JogoTests.Dados());
+        var (ana, bia) = (dupla.Ana, dupla.Bia);
+        // G15: conversa e histórico
+        ana.Executar("click Jogador_01/btnChat", "type ChatInput Olá Bia", "click Enviar");
+        bia.Esperar("GameChat/ChatTexto: Olá Bia");
+        bia.Esperar("som: CHAT");
+        Assert.DoesNotContain("som: CHAT", ana.Linhas);
+        var marca = bia.Executar("click GameChat");
+        Assert.Contains("GameChat [esconde]", bia.Linhas.Skip(marca));
+        bia.Executar("click Jogador_02/btnChat", "type ChatInput Oi Ana", "click Enviar", "click ChatHistor");
+        bia.Esperar("PanelChat/Historico: HISTÓRICO DO CHAT\\n\\nBia ");
+        Assert.Matches(@"Bia \d+:\d+: Oi Ana\\nAna \d+:\d+: Olá Bia\\n$", bia.Ultima("PanelChat/Historico: "));
+        marca = bia.Executar("click PanelChat");
+        Assert.Contains("PanelChat [esconde]", bia.Linhas.Skip(marca));
+
+        // G6: Ana, Bia e a vez volta para Ana (o primeiro)
+        Turno(ana, bia);
+        Turno(bia, ana);
+        // G10: terminar num "?" dá uma categoria sorteada e volta ao início quando a vez passa
+        for (int i = 0; i < 6; i++)
+        {
+            marca = ana.Marca;
+            int dado = ana.Dado();
+            var alvo = Surpresas.FirstOrDefault(s => ana.Rota(dado, new HashSet<string> { Dupla.Tatame(bia) ?? "" }, s) != null);
+            if (alvo == null)
+            {
+                ana.Andar(dado, new HashSet<string>(Surpresas) { Dupla.Tatame(bia) ?? "" });
+                ana.Responder(true, marca);
+                ana.Esperar("PointPanel [esconde]", marca);
+                Turno(bia, ana);
+                continue;
+            }
+            ana.Andar(dado, new HashSet<string> { Dupla.Tatame(bia) ?? "" }, alvo);
+            var categoria = ana.Esperar("Card/Categoria: ", marca);
+            Assert.Contains(categoria.Split(": ")[1], new[] { "Fundamentos", "Gokyo", "Katamewaza", "Kihon" });
+            ana.Responder(true, marca);
+            ana.Esperar("Status: Lin: 01 Col: 00", marca);
+            bia.Esperar("Rodape: SUA VEZ", bia.Marca - 40);
+            return;
+        }
+        Assert.Fail("nenhum dado levou a um tatame \"?\"");
+    }
+
+    /// <summary>Ana walks until her move ends on Bia's tile; Bia plays between.</summary>
+    static int Encontrar(Dupla dupla)
+    {
+        Turno(dupla.Ana, dupla.Bia);
+        Turno(dupla.Bia, dupla.Ana);
+        for (int i = 0; i < 8; i++)
+        {
+            var marca = dupla.Ana.Marca;
+            if (Turno(dupla.Ana, dupla.Bia, Dupla.Tatame(dupla.Bia)) == marca && dupla.Ana.Linhas.Skip(marca).Contains("som: SHIAI")) return marca;
+            Turno(dupla.Bia, dupla.Ana);
+        }
+        throw new System.Exception("Ana não chegou ao tatame de Bia");
+    }
+
+    [Fact]
+    public void G11_G21_luta_de_dados_melhor_de_tres_e_fechar_bloqueado()
+    {
+        using var dupla = new Dupla(JogoTests.Dados());
+        var (ana, bia) = (dupla.Ana, dupla.Bia);
+        ana.Executar("click imgTipoRandori");
+        Assert.Contains("PainelPowerCards/CheckDado [mostra]", ana.Linhas);
+        var marca = Encontrar(dupla);
+        ana.Esperar("AreaRandori [mostra]", marca);
+        bia.Esperar("AreaRandori [mostra]", bia.Marca - 40);
+        // G21: não fecha durante a luta
+        ana.Executar("click Fechar");
+        Assert.DoesNotContain("Application.Quit", ana.Linhas);
+        var placarAna = ana.Ultima("Jogador_01/Ippon/Ponto: ");
+        for (int rodada = 0; rodada < 8 && !ana.Linhas.Skip(marca).Contains("AreaRandori/Gachi [mostra]"); rodada++)
+        {
+            var r = ana.Marca;
+            var rb = bia.Marca;
+            ana.Executar("click Dado01");
+            bia.Executar("click Dado02");
+            System.Threading.Thread.Sleep(1500);
+            var quem = ana.Linhas.Skip(r).Any(l => l == "AreaRandori/JudocaRandori01/Responder01 [mostra]") ? ana
+                : bia.Linhas.Skip(rb).Any(l => l == "AreaRandori/JudocaRandori02/Responder02 [mostra]") ? bia : null;
+            if (quem == null) { ana.Esperar("MsgPanel/Msg: Empate, jogue o dado novamente", r); continue; }
+            var q = quem.Marca;
+            quem.Enviar(quem == ana ? "click Responder01" : "click Responder02");
+            quem.Responder(true, q);
+            quem.Esperar("som: IPPON", q);
+            System.Threading.Thread.Sleep(2500);
+        }
+        ana.Esperar("som: GACHI", marca);
+        ana.Esperar("AreaRandori [esconde]", marca, 20);
+        // Vencedor ippon e perdedor shido no tabuleiro; os dois voltam ao início
+        var venceuAna = ana.Linhas.Skip(marca).Contains("AreaRandori/Gachi (imagem): Images/gachi01");
+        (venceuAna ? ana : bia).Esperar((venceuAna ? "Jogador_01" : "Jogador_02") + "/Ippon/Ponto: ", marca);
+        (venceuAna ? bia : ana).Esperar((venceuAna ? "Jogador_02" : "Jogador_01") + "/Shido/Ponto: 1", marca);
+        ana.Esperar("Status: Lin: 01 Col: 00", marca);
+        bia.Esperar("Status: Lin: 03 Col: 09", marca == 0 ? 0 : bia.Marca - 200);
+    }
+
+    [Fact]
+    public void G12_luta_de_cartas_quem_nao_joga_em_6s_leva_shido_e_o_terceiro_e_hansoku()
+    {
+        using var dupla = new Dupla(JogoTests.Dados());
+        var (ana, bia) = (dupla.Ana, dupla.Bia);
+        var marca = Encontrar(dupla);
+        ana.Esperar("AreaRandoriCard [mostra]", marca);
+        ana.Esperar("AreaRandoriCard/Card0101/Panel/ImgTecnica (imagem): ", marca);
+        bia.Esperar("AreaRandoriCard/Card0101/Panel/ImgTecnica (imagem): ", bia.Marca - 60);
+        for (int rodada = 1; rodada <= 3; rodada++)
+        {
+            var r = ana.Marca;
+            ana.Esperar("AreaRandoriCard/imgSend01 [mostra]", rodada == 1 ? marca : r - 5);
+            System.Threading.Thread.Sleep(3000);
+            ana.Executar("click Card0102", "click imgSend01");
+            ana.Esperar("AreaRandoriCard/JudocaCard02/Placar/Shido/ShidoTxt: " + rodada, r, 20);
+        }
+        ana.Esperar("AreaRandoriCard/ArbitroCentral (imagem): Images/gachi01", marca, 20);
+        ana.Esperar("som: hansoku (+2s)", marca);
+        var fim = ana.Linhas.IndexOf(ana.Esperar("AreaRandoriCard [esconde]", marca, 30));
+        var fimBia = bia.Linhas.IndexOf(bia.Esperar("AreaRandoriCard [esconde]", bia.Marca - 300, 30));
+        // O fim: ippon para quem venceu, shido para quem perdeu, cartas mudam, os dois no início
+        ana.Esperar("MsgPanel/Msg: IPPON", fim);
+        ana.Esperar("PainelPowerCards/CP01/Power01: ", fim);
+        ana.Esperar("Status: Lin: 01 Col: 00", fim);
+        bia.Esperar("MsgPanel/Msg: SHIDO", fimBia);
+        bia.Esperar("Status: Lin: 03 Col: 09", fimBia);
+    }
+
+    [Fact]
+    public void G19_G23_quem_chega_recebe_placares_e_o_dono_reenvia_o_tabuleiro()
+    {
+        using var dupla = new Dupla(JogoTests.Dados());
+        var (ana, bia) = (dupla.Ana, dupla.Bia);
+        Turno(ana, bia);
+        using var caio = new Jogador("Caio");
+        caio.Area(false, classe: 3);
+        caio.Esperar("MeuNome: Caio");
+        caio.Esperar("Jogador_01/Ippon/Ponto: 1");
+        caio.Esperar(ana.Ultima("Tat07: "));
+        ana.Esperar("MsgPanel/Msg: Caio entrou!");
+        // G19: o dono vê o botão e reenvia o tabuleiro; a vez de Bia recomeça
+        var marca = ana.Marca;
+        ana.Esperar("Restart [mostra]", marca - 200);
+        var mb = bia.Marca;
+        ana.Executar("click Restart");
+        bia.Esperar("Rodape: SUA VEZ", mb);
+        bia.Esperar("Dado [mostra]", mb);
+    }
+}

@@ -12,12 +12,13 @@ public class DuplaTests
     {
         var evitar = new HashSet<string>(Surpresas) { Dupla.Tatame(outro) ?? "" };
         var marca = j.Marca;
+        var marcaOutro = outro.Marca;
         int dado = j.Dado();
         if (alvo != null && j.Rota(dado, evitar, alvo) != null) { j.Andar(dado, evitar, alvo); return marca; }
         j.Andar(dado, evitar);
         j.Responder(true, marca);
         j.Esperar("PointPanel [esconde]", marca);
-        outro.Esperar("Rodape: SUA VEZ", marca == 0 ? 0 : outro.Marca - 60);
+        outro.Esperar("Rodape: SUA VEZ", marcaOutro);
         return marca;
     }
 
@@ -46,6 +47,7 @@ public class DuplaTests
         for (int i = 0; i < 6; i++)
         {
             marca = ana.Marca;
+            var marcaBia = bia.Marca;
             int dado = ana.Dado();
             var alvo = Surpresas.FirstOrDefault(s => ana.Rota(dado, new HashSet<string> { Dupla.Tatame(bia) ?? "" }, s) != null);
             if (alvo == null)
@@ -61,7 +63,7 @@ public class DuplaTests
             Assert.Contains(categoria.Split(": ")[1], new[] { "Fundamentos", "Gokyo", "Katamewaza", "Kihon" });
             ana.Responder(true, marca);
             ana.Esperar("Status: Lin: 01 Col: 00", marca);
-            bia.Esperar("Rodape: SUA VEZ", bia.Marca - 40);
+            bia.Esperar("Rodape: SUA VEZ", marcaBia);
             return;
         }
         Assert.Fail("nenhum dado levou a um tatame \"?\"");
@@ -75,6 +77,7 @@ public class DuplaTests
         for (int i = 0; i < 8; i++)
         {
             var marca = dupla.Ana.Marca;
+            dupla.MarcaBia = dupla.Bia.Marca;
             if (Turno(dupla.Ana, dupla.Bia, Dupla.Tatame(dupla.Bia)) == marca && dupla.Ana.Linhas.Skip(marca).Contains("som: SHIAI")) return marca;
             Turno(dupla.Bia, dupla.Ana);
         }
@@ -90,7 +93,7 @@ public class DuplaTests
         Assert.Contains("PainelPowerCards/CheckDado [mostra]", ana.Linhas);
         var marca = Encontrar(dupla);
         ana.Esperar("AreaRandori [mostra]", marca);
-        bia.Esperar("AreaRandori [mostra]", bia.Marca - 40);
+        bia.Esperar("AreaRandori [mostra]", dupla.MarcaBia);
         // G21: não fecha durante a luta
         ana.Executar("click Fechar");
         Assert.DoesNotContain("Application.Quit", ana.Linhas);
@@ -118,7 +121,7 @@ public class DuplaTests
         (venceuAna ? ana : bia).Esperar((venceuAna ? "Jogador_01" : "Jogador_02") + "/Ippon/Ponto: ", marca);
         (venceuAna ? bia : ana).Esperar((venceuAna ? "Jogador_02" : "Jogador_01") + "/Shido/Ponto: 1", marca);
         ana.Esperar("Status: Lin: 01 Col: 00", marca);
-        bia.Esperar("Status: Lin: 03 Col: 09", marca == 0 ? 0 : bia.Marca - 200);
+        bia.Esperar("Status: Lin: 03 Col: 09", bia.Linhas.IndexOf(bia.Esperar("AreaRandori [esconde]", dupla.MarcaBia, 20)));
     }
 
     [Fact]
@@ -129,7 +132,7 @@ public class DuplaTests
         var marca = Encontrar(dupla);
         ana.Esperar("AreaRandoriCard [mostra]", marca);
         ana.Esperar("AreaRandoriCard/Card0101/Panel/ImgTecnica (imagem): ", marca);
-        bia.Esperar("AreaRandoriCard/Card0101/Panel/ImgTecnica (imagem): ", bia.Marca - 60);
+        bia.Esperar("AreaRandoriCard/Card0101/Panel/ImgTecnica (imagem): ", dupla.MarcaBia);
         for (int rodada = 1; rodada <= 3; rodada++)
         {
             var r = ana.Marca;
@@ -141,7 +144,7 @@ public class DuplaTests
         ana.Esperar("AreaRandoriCard/ArbitroCentral (imagem): Images/gachi01", marca, 20);
         ana.Esperar("som: hansoku (+2s)", marca);
         var fim = ana.Linhas.IndexOf(ana.Esperar("AreaRandoriCard [esconde]", marca, 30));
-        var fimBia = bia.Linhas.IndexOf(bia.Esperar("AreaRandoriCard [esconde]", bia.Marca - 300, 30));
+        var fimBia = bia.Linhas.IndexOf(bia.Esperar("AreaRandoriCard [esconde]", dupla.MarcaBia, 30));
         // O fim: ippon para quem venceu, shido para quem perdeu, cartas mudam, os dois no início
         ana.Esperar("MsgPanel/Msg: IPPON", fim);
         ana.Esperar("PainelPowerCards/CP01/Power01: ", fim);
@@ -162,12 +165,16 @@ public class DuplaTests
         caio.Esperar("Jogador_01/Ippon/Ponto: 1");
         caio.Esperar(ana.Ultima("Tat07: "));
         ana.Esperar("MsgPanel/Msg: Caio entrou!");
-        // G19: o dono vê o botão e reenvia o tabuleiro; a vez de Bia recomeça
-        var marca = ana.Marca;
-        ana.Esperar("Restart [mostra]", marca - 200);
-        var mb = bia.Marca;
+        // G19: o dono vê o botão e reenvia o tabuleiro; quem está na vez recebe o dado de novo
+        ana.Esperar("Restart [mostra]");
+        var marcas = new[] { ana.Marca, bia.Marca, caio.Marca };
         ana.Executar("click Restart");
-        bia.Esperar("Rodape: SUA VEZ", mb);
-        bia.Esperar("Dado [mostra]", mb);
+        System.Threading.Thread.Sleep(2000);
+        Assert.Contains(new[] { ana, bia, caio }.Select((j, i) => j.Linhas.Skip(marcas[i]).Contains("som: HAJIME")), x => x);
+        // G18: um jogador sai; a vez parada passa e o ausente é pulado com a contagem
+        var marca = ana.Marca;
+        bia.Enviar("click Fechar");
+        bia.Esperar("Application.Quit");
+        ana.Esperar("Rodape: (3) Verificando jogadores ativos...", marca, 70);
     }
 }

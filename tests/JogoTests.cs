@@ -35,7 +35,19 @@ public class JogoTests
         var marca = ana.Marca;
         int dado = ana.Dado();
         Assert.InRange(dado, 1, 6);
-        var tatame = ana.Andar(dado);
+        // Passos recusados (NO): para cima fora do tabuleiro; de volta a um tatame já andado
+        var recusa = ana.Executar("click PadUp");
+        Assert.Contains("som: NO", ana.Linhas.Skip(recusa));
+        if (dado >= 2)
+        {
+            ana.Executar("click PadRight", "click PadRight", "click PadRight");
+            recusa = ana.Executar("click PadLeft");
+            Assert.Contains("som: NO", ana.Linhas.Skip(recusa));
+            Assert.Equal((0, 2), ana.Posicao());
+            dado -= 2;
+        }
+        var tatame = dado == 0 ? "Tat03" : ana.Andar(dado, new System.Collections.Generic.HashSet<string> { "Tat01" });
+        dado = int.Parse(ana.Ultima("Passos: ").Split(": ")[1]);
         Assert.Contains("Passos: " + dado, ana.Linhas.Skip(marca));
         // G5: a carta da categoria do tatame final, da classe do jogador
         ana.Esperar("Card/Categoria: Fundamentos", marca);
@@ -65,7 +77,7 @@ public class JogoSoloTests
 
     static int Jogada(Jogador ana)
     {
-        ana.Esperar("Rodape: SUA VEZ", ana.Marca - 30);
+        ana.Esperar("Rodape: SUA VEZ", ana.Linhas.LastIndexOf("PointPanel [esconde]") + 1);
         return ana.Jogada(Surpresa);
     }
 

@@ -38,7 +38,10 @@ public class LobbyTests
         ana.Area(true, avatar: 2);
         ana.Esperar("GestorDeRede/Jogador01/Nick: 1 - Ana");
         ana.Esperar("PanelPrincipal/Comecar [mostra]");
-        bia.Area(false, avatar: 4);
+        // Entrar numa área que não existe não leva a lugar nenhum
+        bia.Area(false, avatar: 4, area: 2);
+        Assert.DoesNotContain(bia.Linhas, l => l.StartsWith("GestorDeRede/Jogador01"));
+        bia.Executar("choose Area 0", "click Entrar");
         // L3: nickname vazio vira JudocaNN do avatar; o avatar escolhido chega aos outros
         ana.Esperar("GestorDeRede/Jogador02/Nick: 2 - Judoca05");
         ana.Esperar("GestorDeRede/Jogador02/Foto (imagem): Avatar/avatar05");

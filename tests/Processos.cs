@@ -224,6 +224,7 @@ public class Dupla : IDisposable
 {
     public readonly Servidor Servidor;
     public readonly Jogador Ana, Bia;
+    public int MarcaBia;
 
     public Dupla(JObject dados = null)
     {

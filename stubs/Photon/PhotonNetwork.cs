@@ -18,7 +18,7 @@ using UnityEngine.SceneManagement;
 
 namespace Photon.Pun
 {
-    public enum RpcTarget { All, Others, AllBuffered }
+    public enum RpcTarget { All, AllBuffered }
 
     [AttributeUsage(AttributeTargets.Method)]
     public class PunRPC : Attribute { }
@@ -63,7 +63,7 @@ namespace Photon.Pun
             AppSettings = JsonConvert.DeserializeObject<AppSettings>(File.ReadAllText(Path.Combine(Resources.Pasta, "PhotonServerSettings.json")))
         });
 
-        public static Player LocalPlayer { get; private set; } = new Player { IsLocal = true };
+        public static Player LocalPlayer { get; private set; } = new Player();
         public static Room CurrentRoom { get; private set; }
         public static Player[] PlayerList => jogadores.OrderBy(j => j.ActorNumber).ToArray();
         public static bool IsMasterClient => CurrentRoom != null && LocalPlayer.ActorNumber == mestre;
@@ -125,7 +125,7 @@ namespace Photon.Pun
         {
             // Sent first, then run here: the RPCs that it sends while it runs follow it.
             Enviar(new JObject { ["op"] = "rpc", ["view"] = view.name, ["metodo"] = metodo, ["buffer"] = alvo == RpcTarget.AllBuffered, ["args"] = new JArray(args.Select(Valor.Codificar)) });
-            if (alvo != RpcTarget.Others) Executar(view, metodo, args);
+            Executar(view, metodo, args);
         }
 
         static void Executar(GameObject view, string metodo, object[] args)

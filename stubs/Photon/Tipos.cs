@@ -30,7 +30,6 @@ namespace Photon.Realtime
     {
         public int ActorNumber { get; internal set; }
         public string NickName { get; set; } = "";
-        public bool IsLocal { get; internal set; }
         /// <summary>Assigned directly, the table stays on this client.</summary>
         public Hashtable CustomProperties { get; set; } = new Hashtable();
     }
@@ -45,7 +44,7 @@ namespace Photon.Realtime
         public int PlayerTtl { get; set; }
     }
 
-    public enum DisconnectCause { None, ExceptionOnConnect, ServerTimeout, DisconnectByClientLogic }
+    public enum DisconnectCause { ExceptionOnConnect, ServerTimeout }
 
     public class AppSettings
     {

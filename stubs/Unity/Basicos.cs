@@ -49,7 +49,7 @@ namespace UnityEngine
         public static float Range(float min, float max) => min + (float)gerador.NextDouble() * (max - min);
     }
 
-    public enum KeyCode { None, Escape, Return, Space, Mouse0, Mouse1 }
+    public enum KeyCode { None, Escape, Mouse0 }
 
     public static class Input
     {
@@ -104,7 +104,7 @@ namespace UnityEngine
 
     public class Texture : Object { }
 
-    public enum TextureFormat { RGB24, RGBA32 }
+    public enum TextureFormat { RGB24 }
 
     public class Texture2D : Texture
     {

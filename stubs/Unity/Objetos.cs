@@ -161,7 +161,7 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal readonly List<Transform> filhos = new List<Transform>();
         Transform pai;
@@ -173,7 +173,6 @@ namespace UnityEngine
             get => _position;
             set { if (!float.IsNaN(value.x) && !float.IsNaN(value.y) && !float.IsNaN(value.z)) _position = value; }
         }
-        public int childCount => filhos.Count;
 
         public Transform parent
         {
@@ -187,7 +186,6 @@ namespace UnityEngine
             }
         }
 
-        public void SetParent(Transform p) => parent = p;
         public Transform GetChild(int i) => filhos[i];
 
         /// <summary>A missing child is made, standing for what the scene would hold.</summary>
@@ -207,8 +205,6 @@ namespace UnityEngine
             }
             return t;
         }
-
-        public IEnumerator GetEnumerator() => filhos.GetEnumerator();
     }
 
     public class Behaviour : Component

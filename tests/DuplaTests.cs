@@ -40,8 +40,10 @@ public class DuplaTests
         marca = bia.Executar("click PanelChat");
         Assert.Contains("PanelChat [esconde]", bia.Linhas.Skip(marca));
 
-        // G6: Ana, Bia e a vez volta para Ana (o primeiro)
+        // G6: Ana, Bia e a vez volta para Ana (o primeiro); G3: Bia vê o dado de Ana no placar dela
         Turno(ana, bia);
+        Assert.Contains("Jogador_01/Dado [mostra]", bia.Linhas);
+        Assert.Contains(bia.Linhas, l => l.StartsWith("Jogador_01/Dado/Face (imagem): Images/dado0"));
         Turno(bia, ana);
         // G10: terminar num "?" dá uma categoria sorteada e volta ao início quando a vez passa
         for (int i = 0; i < 6; i++)
@@ -59,9 +61,9 @@ public class DuplaTests
                 continue;
             }
             ana.Andar(dado, new HashSet<string> { Dupla.Tatame(bia) ?? "" }, alvo);
-            var categoria = ana.Esperar("Card/Categoria: ", marca);
-            Assert.Contains(categoria.Split(": ")[1], new[] { "Fundamentos", "Gokyo", "Katamewaza", "Kihon" });
+            ana.Esperar("Card [mostra]", marca);
             ana.Responder(true, marca);
+            Assert.Contains(ana.Ultima("Card/Categoria: ").Split(": ")[1], new[] { "Fundamentos", "Gokyo", "Katamewaza", "Kihon" });
             ana.Esperar("Status: Lin: 01 Col: 00", marca);
             bia.Esperar("Rodape: SUA VEZ", marcaBia);
             return;

@@ -26,7 +26,7 @@ public class JogoTests
         Assert.All(new[] { "Tat12", "Tat13", "Tat20", "Tat21" }, t => Assert.Contains(t + ": ?", ana.Linhas));
         Assert.Contains("Jogador_01/Nome: Ana", ana.Linhas);
         Assert.Contains("Jogador_01/Classe: SENIOR", ana.Linhas);
-        Assert.Contains("MeuAvatar (imagem): Avatar/avatar01", ana.Linhas);
+        Assert.Contains("MeuAvatar (imagem): Avatar/avatar03", ana.Linhas);
         servidor.Esperar("stats: gamestat/create GbJudoca=[\"Ana\"]");
         // G2: a vez
         Assert.Contains("Dado [mostra]", ana.Linhas);
@@ -91,7 +91,7 @@ public class JogoSoloTests
         var cartas = ana.Ultima("PainelPowerCards/CP01/Power01: ");
         var marca = Jogada(ana);
         ana.Responder(true, marca, 5);
-        ana.Esperar("MsgPanel/Msg: WAZARI", marca);
+        ana.Esperar("som: WAZARI", marca);
         ana.Esperar("PointPanel/PointImage (imagem): Images/wazari", marca);
         ana.Esperar("PointPanel [esconde]", marca);
         Assert.Equal("0 1 0", Placar(ana));
@@ -105,14 +105,14 @@ public class JogoSoloTests
 
         marca = Jogada(ana);
         ana.Responder(false, marca);
-        ana.Esperar("MsgPanel/Msg: SHIDO", marca);
+        ana.Esperar("som: SHIDO", marca);
         ana.Esperar("PointPanel [esconde]", marca);
         Assert.Equal("1 0 1", Placar(ana));
 
         // G7: sem resposta no tempo da classe (Sênior 7 s + 3), shido
         marca = Jogada(ana);
         ana.EsperarRespostas(marca);
-        ana.Esperar("MsgPanel/Msg: SHIDO", marca, 20);
+        ana.Esperar("som: SHIDO", marca, 20);
         ana.Esperar("PointPanel [esconde]", marca);
         Assert.Equal("1 0 2", Placar(ana));
 
@@ -155,7 +155,7 @@ public class JogoSoloTests
             if (faixa != "preta") ana.Esperar("PointPanel [esconde]", marca);
         }
         ana.Esperar("GameOver [mostra]");
-        ana.Esperar("GameOver/Panel/Vencedor (imagem): Avatar/avatar01");
+        ana.Esperar("GameOver/Panel/Vencedor (imagem): Avatar/avatar03");
         ana.Esperar("som: SOREMADE");
         ana.Esperar("som: vencedor");
         servidor.Esperar("stats: gamestat/updatedatafim GbIdf=1");

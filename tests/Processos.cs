@@ -182,7 +182,7 @@ public class Jogador : Processo
     public static Jogador Solo(string nome = "Ana", int classe = 3)
     {
         var j = new Jogador(nome);
-        j.Area(true, classe: classe);
+        j.Area(true, avatar: 2, classe: classe);
         j.Esperar("PanelPrincipal/Comecar [mostra]");
         j.Enviar("click Comecar");
         j.Esperar("Rodape: SUA VEZ");

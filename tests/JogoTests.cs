@@ -38,15 +38,17 @@ public class JogoTests
         // Passos recusados (NO): para cima fora do tabuleiro; de volta a um tatame já andado
         var recusa = ana.Executar("click PadUp");
         Assert.Contains("som: NO", ana.Linhas.Skip(recusa));
+        var andados = new System.Collections.Generic.HashSet<string>();
         if (dado >= 2)
         {
+            andados.Add("Tat01");
             ana.Executar("click PadRight", "click PadRight", "click PadRight");
             recusa = ana.Executar("click PadLeft");
             Assert.Contains("som: NO", ana.Linhas.Skip(recusa));
             Assert.Equal((0, 2), ana.Posicao());
             dado -= 2;
         }
-        var tatame = dado == 0 ? "Tat03" : ana.Andar(dado, new System.Collections.Generic.HashSet<string> { "Tat01" });
+        var tatame = dado == 0 ? "Tat03" : ana.Andar(dado, andados);
         dado = int.Parse(ana.Ultima("Passos: ").Split(": ")[1]);
         Assert.Contains("Passos: " + dado, ana.Linhas.Skip(marca));
         // G5: a carta da categoria do tatame final, da classe do jogador

@@ -16,6 +16,14 @@ public class JogoTests
         return dados;
     }
 
+    /// <summary>A board of sorte-ou-revés tiles whose only sorte card has that result.</summary>
+    public static JObject SoSorte(string resultado)
+    {
+        var dados = Dados("0,0,0,0,0,32");
+        ((JArray)dados["cartas"]).Where(c => (string)c["SorteReves"] != "" && (string)c["SorteReves"] != resultado).ToList().ForEach(c => c.Remove());
+        return dados;
+    }
+
     [Fact]
     public void G1_a_G6_e_G22_tabuleiro_vez_dado_passos_carta_resposta_e_estatisticas()
     {
@@ -128,9 +136,7 @@ public class JogoSoloTests
     [Fact]
     public void G8_sorte_ou_reves_troca_o_resultado_da_resposta()
     {
-        var dados = JogoTests.Dados("0,0,0,0,0,32");
-        ((JArray)dados["cartas"]).Where(c => (string)c["SorteReves"] != "" && (string)c["SorteReves"] != "shido").ToList().ForEach(c => c.Remove());
-        using var servidor = new Servidor(dados);
+        using var servidor = new Servidor(JogoTests.SoSorte("shido"));
         using var ana = Jogador.Solo();
         var marca = Jogada(ana);
         ana.Esperar("Card/SemImagem/Pergunta: Revés! Você levou um shido.", marca);
@@ -143,9 +149,7 @@ public class JogoSoloTests
     [Fact]
     public void G9_promocoes_ate_a_faixa_preta_encerram_a_partida()
     {
-        var dados = JogoTests.Dados("0,0,0,0,0,32");
-        ((JArray)dados["cartas"]).Where(c => (string)c["SorteReves"] != "" && (string)c["SorteReves"] != "promocao").ToList().ForEach(c => c.Remove());
-        using var servidor = new Servidor(dados);
+        using var servidor = new Servidor(JogoTests.SoSorte("promocao"));
         using var ana = Jogador.Solo();
         var faixas = new[] { "azul", "amarela", "laranja", "verde", "roxa", "marrom", "preta" };
         foreach (var faixa in faixas)

@@ -52,7 +52,6 @@ namespace Photon.Pun
     public static class PhotonNetwork
     {
         static ServerSettings _settings;
-        static TcpClient tcp;
         static StreamWriter escritor;
         static readonly ConcurrentQueue<Action> recebidas = new ConcurrentQueue<Action>();
         static readonly List<Player> jogadores = new List<Player>();
@@ -80,7 +79,7 @@ namespace Photon.Pun
             Motor.AntesDoUpdate = Despachar;
             try
             {
-                tcp = new TcpClient();
+                var tcp = new TcpClient();
                 tcp.Connect(s.Server, s.Port);
                 escritor = new StreamWriter(tcp.GetStream()) { AutoFlush = true };
                 new Thread(Ler) { IsBackground = true }.Start(new StreamReader(tcp.GetStream()));
@@ -144,7 +143,7 @@ namespace Photon.Pun
 
         static bool Enviar(JObject msg)
         {
-            try { lock (recebidas) escritor.WriteLine(msg.ToString(Formatting.None)); return true; }
+            try { escritor.WriteLine(msg.ToString(Formatting.None)); return true; }
             catch (Exception) { return false; }
         }
 

@@ -18,8 +18,7 @@ namespace UnityEngine
         static readonly List<Coroutine> rotinas = new List<Coroutine>();
         static readonly Dictionary<string, Action> cenas = new Dictionary<string, Action>();
         static string cenaPendente;
-        static bool carregando;
-        internal static bool Carregando => carregando;
+        internal static bool Carregando { get; private set; }
 
         /// <summary>Each frame, after Start and before Update: the network's messages (Photon's stand-in).</summary>
         public static Action AntesDoUpdate;
@@ -72,20 +71,14 @@ namespace UnityEngine
         internal static void Adicionado(Component c)
         {
             componentes.Add(c);
-            if (!carregando && c.gameObject.activeInHierarchy) Acordar(c);
+            if (!Carregando && c.gameObject.activeInHierarchy) Acordar(c);
         }
 
         internal static void Ativado(GameObject go)
         {
-            if (carregando) return;
-            foreach (var c in componentes.ToList())
-                if (c.gameObject != null && c.gameObject.activeInHierarchy && EhDescendente(c.gameObject, go)) Acordar(c);
-        }
-
-        static bool EhDescendente(GameObject filho, GameObject pai)
-        {
-            for (var t = filho.transform; t != null; t = t.parent) if (t.gameObject == pai) return true;
-            return false;
+            if (Carregando) return;
+            foreach (var g in GameObject.Todos(go).ToList())
+                if (g.activeInHierarchy) foreach (var c in g.componentes.ToList()) Acordar(c);
         }
 
         static void Acordar(Component c)
@@ -131,9 +124,9 @@ namespace UnityEngine
                 var nome = cenaPendente;
                 cenaPendente = null;
                 foreach (var go in raizes.ToList()) if (!Object.manter.Contains(go)) Object.Destroy(go);
-                carregando = true;
+                Carregando = true;
                 try { cenas[nome](); }
-                finally { carregando = false; }
+                finally { Carregando = false; }
                 foreach (var c in componentes.ToList()) if (c.gameObject != null && c.gameObject.activeInHierarchy) Acordar(c);
             }
             foreach (var c in componentes.ToList())

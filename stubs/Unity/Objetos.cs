@@ -136,9 +136,10 @@ namespace UnityEngine
 
         public static GameObject FindGameObjectWithTag(string tag) => Todos().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
 
-        internal static IEnumerable<GameObject> Todos()
+        /// <summary>Every object, or those of one object's tree, parents before children.</summary>
+        internal static IEnumerable<GameObject> Todos(GameObject raiz = null)
         {
-            var pilha = new Stack<GameObject>(Motor.raizes.AsEnumerable().Reverse());
+            var pilha = new Stack<GameObject>(raiz != null ? new[] { raiz } : Motor.raizes.AsEnumerable().Reverse());
             while (pilha.Count > 0)
             {
                 var go = pilha.Pop();

@@ -256,8 +256,8 @@ public class PadClick : MonoBehaviourPunCallbacks, IPointerDownHandler, IPointer
         }
 
         // The single | always evaluates both sides. The turn ends once the steps reach the die
-        // value or maita is pressed.
-        if (passos >= GameBoard.Instancia.GetNumDado() | maita)
+        // value of a roll (not at the end of a walk back to the start) or maita is pressed.
+        if ((passos >= GameBoard.Instancia.GetNumDado() && GameBoard.Instancia.GetJogouDado()) | maita)
         {
             if (!maita)
             {

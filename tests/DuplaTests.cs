@@ -17,7 +17,8 @@ public class DuplaTests
         if (alvo != null && j.Rota(dado, evitar, alvo) != null) { j.Andar(dado, evitar, alvo); return marca; }
         j.Andar(dado, evitar);
         j.Responder(true, marca);
-        j.Esperar("PointPanel [esconde]", marca);
+        j.Esperar("PointPanel [mostra]", marca);
+        j.Executar("click PointImage");
         outro.Esperar("Rodape: SUA VEZ", marcaOutro);
         return marca;
     }
@@ -34,6 +35,7 @@ public class DuplaTests
         Assert.DoesNotContain("som: CHAT", ana.Linhas);
         var marca = bia.Executar("click GameChat");
         Assert.Contains("GameChat [esconde]", bia.Linhas.Skip(marca));
+        var chatAna = ana.Marca;
         bia.Executar("click Jogador_02/btnChat", "type ChatInput Oi Ana", "click Enviar", "click ChatHistor");
         bia.Esperar("PanelChat/Historico: HISTÓRICO DO CHAT\\n\\nBia ");
         Assert.Matches(@"Bia \d+:\d+: Oi Ana\\nAna \d+:\d+: Olá Bia\\n$", bia.Ultima("PanelChat/Historico: "));
@@ -65,10 +67,42 @@ public class DuplaTests
             ana.Responder(true, marca);
             Assert.Contains(ana.Ultima("Card/Categoria: ").Split(": ")[1], new[] { "Fundamentos", "Gokyo", "Katamewaza", "Kihon" });
             ana.Esperar("Status: Lin: 01 Col: 00", marca);
-            bia.Esperar("Rodape: SUA VEZ", marcaBia);
+            // G15: a mensagem que Ana não fechou fecha sozinha em 30 s
+            ana.Esperar("GameChat [esconde]", ana.Indice("GameChat/ChatTexto: Oi Ana", chatAna), 30);
+            marcaBia = bia.Indice("Rodape: SUA VEZ", marcaBia);
+            // A volta de Ana ao início não abre uma carta para Bia
+            System.Threading.Thread.Sleep(1000);
+            Assert.DoesNotContain("Card [mostra]", bia.Linhas.Skip(marcaBia));
             return;
         }
         Assert.Fail("nenhum dado levou a um tatame \"?\"");
+    }
+
+    [Fact]
+    public void G9_promocoes_ate_a_faixa_preta_encerram_a_partida_para_todos()
+    {
+        using var dupla = new Dupla(JogoTests.SoSorte("promocao"));
+        var (ana, bia) = (dupla.Ana, dupla.Bia);
+        for (int i = 0; i < 6; i++)
+        {
+            Turno(ana, bia);
+            Turno(bia, ana);
+        }
+        var marcaBia = bia.Marca;
+        var marca = ana.Jogada(new HashSet<string>(Surpresas) { Dupla.Tatame(bia) });
+        ana.Responder(true, marca);
+        ana.Esperar("som: OMEDETO", marca);
+        var faixas = new[] { "azul", "amarela", "laranja", "verde", "roxa", "marrom", "preta" };
+        Assert.Equal(faixas.Select(f => "PointPanel/PointImage (imagem): Images/Faixas/promocao" + f), ana.Linhas.Where(l => l.Contains("Images/Faixas/")));
+        // O fim para todos: o avatar de quem venceu, SOREMADE e a música de cada um
+        ana.Esperar("GameOver [mostra]", marca);
+        ana.Esperar("GameOver/Panel/Vencedor (imagem): Avatar/avatar03", marca);
+        ana.Esperar("som: SOREMADE", marca);
+        ana.Esperar("som: vencedor", marca);
+        bia.Esperar("GameOver/Panel/Vencedor (imagem): Avatar/avatar03", marcaBia);
+        bia.Esperar("som: perdedor", marcaBia);
+        Assert.DoesNotContain("som: perdedor", ana.Linhas);
+        dupla.Servidor.Esperar("stats: gamestat/updatedatafim GbIdf=1");
     }
 
     /// <summary>Ana walks until her move ends on Bia's tile; Bia plays between.</summary>
@@ -123,7 +157,7 @@ public class DuplaTests
         (venceuAna ? ana : bia).Esperar((venceuAna ? "Jogador_01" : "Jogador_02") + "/Ippon/Ponto: ", marca);
         (venceuAna ? bia : ana).Esperar((venceuAna ? "Jogador_02" : "Jogador_01") + "/Shido/Ponto: 1", marca);
         ana.Esperar("Status: Lin: 01 Col: 00", marca);
-        bia.Esperar("Status: Lin: 03 Col: 09", bia.Linhas.IndexOf(bia.Esperar("AreaRandori [esconde]", dupla.MarcaBia, 20)));
+        bia.Esperar("Status: Lin: 03 Col: 09", bia.Indice("AreaRandori [esconde]", dupla.MarcaBia, 20));
     }
 
     [Fact]
@@ -145,8 +179,8 @@ public class DuplaTests
         }
         ana.Esperar("AreaRandoriCard/ArbitroCentral (imagem): Images/gachi01", marca, 20);
         ana.Esperar("som: hansoku (+2s)", marca);
-        var fim = ana.Linhas.IndexOf(ana.Esperar("AreaRandoriCard [esconde]", marca, 30));
-        var fimBia = bia.Linhas.IndexOf(bia.Esperar("AreaRandoriCard [esconde]", dupla.MarcaBia, 30));
+        var fim = ana.Indice("AreaRandoriCard [esconde]", marca, 30);
+        var fimBia = bia.Indice("AreaRandoriCard [esconde]", dupla.MarcaBia, 30);
         // O fim: ippon para quem venceu, shido para quem perdeu, cartas mudam, os dois no início
         ana.Esperar("MsgPanel/Msg: IPPON", fim);
         ana.Esperar("PainelPowerCards/CP01/Power01: ", fim);

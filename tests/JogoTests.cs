@@ -147,28 +147,7 @@ public class JogoSoloTests
     }
 
     [Fact]
-    public void G9_promocoes_ate_a_faixa_preta_encerram_a_partida()
-    {
-        using var servidor = new Servidor(JogoTests.SoSorte("promocao"));
-        using var ana = Jogador.Solo();
-        var faixas = new[] { "azul", "amarela", "laranja", "verde", "roxa", "marrom", "preta" };
-        foreach (var faixa in faixas)
-        {
-            var marca = Jogada(ana);
-            ana.Responder(true, marca);
-            ana.Esperar("PointPanel/PointImage (imagem): Images/Faixas/promocao" + faixa, marca);
-            ana.Esperar("som: OMEDETO", marca);
-            if (faixa != "preta") ana.Esperar("PointPanel [esconde]", marca);
-        }
-        ana.Esperar("GameOver [mostra]");
-        ana.Esperar("GameOver/Panel/Vencedor (imagem): Avatar/avatar03");
-        ana.Esperar("som: SOREMADE");
-        ana.Esperar("som: vencedor");
-        servidor.Esperar("stats: gamestat/updatedatafim GbIdf=1");
-    }
-
-    [Fact]
-    public void G14_G16_maita_encerra_o_movimento_e_mensagens_fecham_no_clique_e_no_Escape()
+    public void G4_G6_G14_G16_maita_e_sem_saida_encerram_o_movimento_e_paineis_fecham_no_clique_e_no_Escape()
     {
         using var servidor = new Servidor(JogoTests.Dados());
         using var ana = Jogador.Solo();
@@ -182,7 +161,99 @@ public class JogoSoloTests
         ana.Esperar("Card/Categoria: maita", marca);
         ana.Esperar("Card/Classe: GERAL", marca);
         ana.Responder(true, marca);
-        ana.Esperar("PointPanel [esconde]", marca);
+        ana.Esperar("PointPanel [mostra]", marca);
+        marca = ana.Executar("click PointImage");
+        Assert.Contains("PointPanel [esconde]", ana.Linhas.Skip(marca));
+        // G4: um passo recusado num tatame sem saída encerra o movimento com uma carta maita
+        for (int i = 0; i < 12; i++)
+        {
+            ana.Esperar("som: HAJIME", ana.Linhas.LastIndexOf("PointPanel [esconde]") + 1);
+            marca = ana.Marca;
+            int dado = ana.Dado();
+            var rota = ana.Rota(dado - 1, semSaida: true);
+            if (rota == null)
+            {
+                ana.Andar(dado, Surpresa);
+                ana.Responder(true, marca);
+                ana.Esperar("PointPanel [mostra]", marca);
+                marca = ana.Executar("key Escape");
+                Assert.Contains("PointPanel [esconde]", ana.Linhas.Skip(marca));
+                continue;
+            }
+            rota.ForEach(seta => ana.Executar("click " + seta));
+            ana.Esperar("MsgPanel/Msg: Sem saída", marca);
+            ana.Esperar("Card [mostra]", marca);
+            Assert.Equal("Card/Categoria: maita", ana.Ultima("Card/Categoria: "));
+            return;
+        }
+        Assert.Fail("nenhum dado levou a um tatame sem saída");
+    }
+
+    [Fact]
+    public void G10_G11_G12_G14_sozinho_o_tatame_surpresa_da_uma_carta_ou_uma_luta_contra_o_Master_Bot()
+    {
+        using var servidor = new Servidor(JogoTests.Dados());
+        using var ana = Jogador.Solo();
+        for (int i = 0; i < 40; i++)
+        {
+            ana.Esperar("som: HAJIME", ana.Linhas.LastIndexOf("PointPanel [esconde]") + 1);
+            int dado = ana.Dado();
+            var marca = ana.Marca;
+            var alvo = Surpresa.FirstOrDefault(s => ana.Rota(dado, Surpresa, s) != null);
+            ana.Andar(dado, Surpresa, alvo);
+            ana.Esperar("Passos: 0", marca);
+            System.Threading.Thread.Sleep(500);
+            if (!ana.Linhas.Skip(marca).Contains("som: SHIAI"))
+            {
+                ana.Responder(true, marca);
+                ana.Esperar("PointPanel [mostra]", marca);
+                marca = ana.Executar("click PointImage");
+                if (alvo == null) continue;
+                // A volta ao início não abre outra carta na vez seguinte
+                ana.Esperar("Status: Lin: 01 Col: 00", marca);
+                ana.Esperar("som: HAJIME", marca);
+                System.Threading.Thread.Sleep(1000);
+                Assert.DoesNotContain("Card [mostra]", ana.Linhas.Skip(marca));
+                continue;
+            }
+            ana.Esperar("MsgPanel/Msg: Ana x Master Bot", marca);
+            if (ana.Linhas.Skip(marca).Contains("AreaRandoriCard [mostra]"))
+            {
+                // G12: o robô joga a carta dele a cada carta de Ana, até o fim da luta
+                for (int r = marca; !ana.Linhas.Skip(marca).Contains("AreaRandoriCard/imgSend01 (imagem): Images/rei");)
+                {
+                    ana.Esperar(r == marca ? "AreaRandoriCard [mostra]" : "AreaRandoriCard/imgSend01 [mostra]", r);
+                    r = ana.Executar("click Card0102", "click imgSend01");
+                    ana.Esperar("AreaRandoriCard/CardPlay02 [mostra]", r);
+                }
+                ana.Esperar("AreaRandoriCard [esconde]", marca, 20);
+                ana.Esperar("PointPanel [mostra]", marca);
+                Assert.Contains(ana.Ultima("MsgPanel/Msg: "), new[] { "MsgPanel/Msg: IPPON", "MsgPanel/Msg: SHIDO" });
+                ana.Esperar("PointPanel [esconde]", marca);
+                continue;
+            }
+            // G11: o robô joga o dado e responde sozinho; G14: Maita encerra a luta
+            for (int rodada = 0; rodada < 2; rodada++)
+            {
+                var r = ana.Executar("click Dado01");
+                ana.Esperar("AreaRandori/JudocaRandori02/Dado02 [mostra]", r);
+                bool robo = ana.Esperar("/Responder0", r).Contains("Responder02");
+                var q = ana.Executar(robo ? "click Responder02" : "click Responder01");
+                if (!robo) ana.Responder(false, q);
+                ana.Esperar(robo ? "Responder02 [esconde]" : "Responder01 [esconde]", q, 20);
+                if (robo)
+                {
+                    Assert.Contains(ana.Linhas.Skip(q), l => l.StartsWith("AreaRandori/JudocaRandori02/Placar/"));
+                    break;
+                }
+            }
+            marca = ana.Executar("click Maita");
+            ana.Esperar("som: GACHI", marca);
+            ana.Esperar("AreaRandori [esconde]", marca, 20);
+            ana.Esperar("Status: Lin: 01 Col: 00", marca);
+            return;
+        }
+        Assert.Fail("nenhuma luta de dados contra o Master Bot");
     }
 
     [Fact]

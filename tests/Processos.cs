@@ -46,11 +46,18 @@ public class Processo : IDisposable
     /// <summary>The first line from <paramref name="desde"/> on that holds the text.</summary>
     public string Esperar(string trecho, int desde = 0, int segundos = 30)
     {
+        var i = Indice(trecho, desde, segundos);
+        return Linhas[i];
+    }
+
+    /// <summary>Where that line is.</summary>
+    public int Indice(string trecho, int desde = 0, int segundos = 30)
+    {
         var fim = DateTime.Now.AddSeconds(segundos);
         while (DateTime.Now < fim)
         {
-            var l = Linhas.Skip(desde).FirstOrDefault(x => x.Contains(trecho));
-            if (l != null) return l;
+            var i = Linhas.Skip(desde).ToList().FindIndex(x => x.Contains(trecho));
+            if (i >= 0) return desde + i;
             Thread.Sleep(50);
         }
         throw new TimeoutException("sem \"" + trecho + "\"; últimas linhas:\n" + string.Join("\n", Linhas.Skip(Math.Max(desde, Linhas.Count - 40))));
@@ -138,8 +145,10 @@ public class Jogador : Processo
     /// <summary>
     /// Arrows that walk <paramref name="passos"/> new tiles from the fighter's cell, as PadClick
     /// counts them, avoiding the given tiles (but ending on <paramref name="alvo"/> when given).
+    /// With <paramref name="semSaida"/>, at most that many tiles to a cell with no way out, as
+    /// GameBoard.GetConsegueMover sees it, and then the refused arrow.
     /// </summary>
-    public List<string> Rota(int passos, ISet<string> evitar = null, string alvo = null)
+    public List<string> Rota(int passos, ISet<string> evitar = null, string alvo = null, bool semSaida = false)
     {
         evitar ??= new HashSet<string>();
         var (lin, col) = Posicao();
@@ -147,9 +156,15 @@ public class Jogador : Processo
         var caminho = new HashSet<string>(inicio == null ? new[] { "Tat12", "Tat13", "Tat20", "Tat21" } : new[] { inicio });
         var rota = new List<string>();
         var setas = new[] { ("PadRight", 0, 1), ("PadDown", 1, 0), ("PadLeft", 0, -1), ("PadUp", -1, 0) };
+        string Vizinha(int l, int c, int dl, int dc) => Peca(l + dl, c + dc) == Peca(l, c) ? Peca(l + 2 * dl, c + 2 * dc) : Peca(l + dl, c + dc);
         bool Busca(int l, int c, string atual, int feitos)
         {
-            if (feitos == passos) return alvo == null || atual == alvo;
+            if (semSaida && feitos > 0 && setas.All(s => Vizinha(l, c, s.Item2, s.Item3) is not string p || caminho.Contains(p)))
+            {
+                rota.Add(setas.First(s => Peca(l + s.Item2, c + s.Item3) != atual).Item1);
+                return true;
+            }
+            if (feitos == passos) return !semSaida && (alvo == null || atual == alvo);
             if (rota.Count >= 14) return false;
             foreach (var (seta, dl, dc) in setas)
             {

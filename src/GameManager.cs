@@ -428,7 +428,7 @@ public class GameManager : MonoBehaviourPunCallbacks
 
 			jogadorAtual++;
 
-			if (jogadorAtual > PhotonNetwork.PlayerList.Length) {
+			if (jogadorAtual > PhotonNetwork.PlayerList.Last ().ActorNumber) {
 				jogadorAtual = PhotonNetwork.PlayerList.First ().ActorNumber;
 			}
 

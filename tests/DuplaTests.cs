@@ -209,8 +209,11 @@ public class DuplaTests
         Assert.Contains(new[] { ana, bia, caio }.Select((j, i) => j.Linhas.Skip(marcas[i]).Contains("som: HAJIME")), x => x);
         // G18: um jogador sai; a vez parada passa e o ausente é pulado com a contagem
         var marca = ana.Marca;
+        var marcaCaio = caio.Marca;
         bia.Enviar("click Fechar");
         bia.Esperar("Application.Quit");
-        ana.Esperar("Rodape: (3) Verificando jogadores ativos...", marca, 70);
+        ana.Esperar("Rodape: (3) Verificando jogadores ativos...", marca, 90);
+        // Caio, que vem depois de quem saiu, não perde a vez: Bia, Caio, Ana, a contagem, Caio
+        caio.Esperar("Rodape: SUA VEZ", caio.Indice("Rodape: (3) Verificando jogadores ativos...", marcaCaio, 90));
     }
 }

@@ -21,7 +21,7 @@ public class MaitaClick : MonoBehaviour, IPointerDownHandler
             DadoControle.Instancia.SetInicioJogada(true, 30);
             if (GameManager.Instancia.isRandori)
             {
-                Randori.Instancia.Finalizar();
+                Randori.Instancia.Maita();
             }
             else
             {

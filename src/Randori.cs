@@ -290,6 +290,17 @@ public class Randori : MonoBehaviourPunCallbacks
     }
 
 
+    public void Maita()
+    {
+        photonView.RPC("FinalizarRPC", RpcTarget.All);
+    }
+
+    [PunRPC]
+    private void FinalizarRPC()
+    {
+        Finalizar();
+    }
+
     public void Finalizar()
     {
         int idLocal = (int)PhotonNetwork.LocalPlayer.CustomProperties["ID"];

@@ -161,6 +161,22 @@ public class DuplaTests
     }
 
     [Fact]
+    public void G14_maita_encerra_a_luta_de_dados_nos_dois_e_a_vez_segue()
+    {
+        using var dupla = new Dupla(JogoTests.Dados());
+        var (ana, bia) = (dupla.Ana, dupla.Bia);
+        ana.Executar("click imgTipoRandori");
+        var marca = Encontrar(dupla);
+        bia.Esperar("AreaRandori [mostra]", dupla.MarcaBia);
+        ana.Executar("click Dado01");
+        bia.Executar("click Dado02");
+        ana.Executar("click Maita");
+        ana.Esperar("AreaRandori [esconde]", marca, 20);
+        bia.Esperar("Rodape: SUA VEZ", bia.Indice("AreaRandori [esconde]", dupla.MarcaBia, 20));
+        Turno(bia, ana);
+    }
+
+    [Fact]
     public void G12_luta_de_cartas_quem_nao_joga_em_6s_leva_shido_e_o_terceiro_e_hansoku()
     {
         using var dupla = new Dupla(JogoTests.Dados());

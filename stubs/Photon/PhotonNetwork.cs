@@ -137,7 +137,8 @@ namespace Photon.Pun
                 var ps = m.GetParameters();
                 var valores = ps.Select((p, i) => i < args.Length && args[i] != null && !p.ParameterType.IsInstanceOfType(args[i])
                     ? Convert.ChangeType(args[i], p.ParameterType) : (i < args.Length ? args[i] : p.DefaultValue)).ToArray();
-                Motor.Proteger(() => m.Invoke(c, valores));
+                // As PUN does, an RPC method that returns IEnumerator runs as a coroutine.
+                Motor.Proteger(() => { if (m.Invoke(c, valores) is System.Collections.IEnumerator rotina) ((MonoBehaviour)c).StartCoroutine(rotina); });
             }
         }
 

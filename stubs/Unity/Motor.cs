@@ -173,7 +173,14 @@ namespace UnityEngine
     {
         internal MonoBehaviour dono;
         internal IEnumerator rotina;
-        internal bool Pronta() => !(rotina.Current is AsyncOperation op) || op.isDone;
+        internal bool Pronta() => rotina.Current is WaitForSeconds w ? Time.time >= w.ate : !(rotina.Current is AsyncOperation op) || op.isDone;
+    }
+
+    /// <summary>Resumes the coroutine once that much game time has passed.</summary>
+    public class WaitForSeconds
+    {
+        internal readonly float ate;
+        public WaitForSeconds(float segundos) { ate = Time.time + segundos; }
     }
 
     public class AsyncOperation

@@ -10,6 +10,7 @@ public class DadoRandoriClick : MonoBehaviour, IPointerDownHandler
     private bool jogar02 = false;
     private int i1 = 0;
     private int i2 = 0;
+    private float proximaFace = 0;
 
     public void OnPointerDown(PointerEventData eventData)
     {
@@ -53,7 +54,7 @@ public class DadoRandoriClick : MonoBehaviour, IPointerDownHandler
 
             if (eventData.hovered.ToList().FindIndex(x => x.name.Contains("Dado01")) != -1 && !Randori.Instancia.dado01ok)
             {
-                // Random.Range with ints gives 5 to 9 animation frames.
+                // Random.Range with ints gives 5 to 9 animation faces.
                 i1 = Random.Range(5, 10);
                 jogar01 = true;
                 SoundManager.Instancia.PlaySound("DADO");
@@ -72,13 +73,16 @@ public class DadoRandoriClick : MonoBehaviour, IPointerDownHandler
 
     private void Update()
     {
+        // A new face every 100 ms, without holding up the frame.
+        if (Time.time < proximaFace) return;
+
         if (jogar01)
         {
             i1--;
             int dado = Random.Range(1, 7);
             string varDado = "dado0" + dado;
             transform.Find("JudocaRandori01").Find("Dado01").GetComponent<Image>().sprite = Resources.Load<Sprite>("Images/" + varDado);
-            Thread.Sleep(100);
+            proximaFace = Time.time + 0.1f;
             if (i1 <= 0)
             {
                 jogar01 = false;
@@ -116,7 +120,7 @@ public class DadoRandoriClick : MonoBehaviour, IPointerDownHandler
             int dado = Random.Range(1, 7);
             string varDado = "dado0" + dado;
             transform.Find("JudocaRandori02").Find("Dado02").GetComponent<Image>().sprite = Resources.Load<Sprite>("Images/" + varDado);
-            Thread.Sleep(100);
+            proximaFace = Time.time + 0.1f;
             if (i2 <= 0)
             {
                 // The face drawn on the final frame becomes the result, so the last sprite shown

@@ -325,7 +325,7 @@ public class PowerCardManager : MonoBehaviourPunCallbacks
             PlayerId = 90;
 
         Judoca judoca = GameManager.Instancia.GetJudoca();
-        GameObject PowerCard = new GameObject();
+        GameObject PowerCard;
 
         int SelectCard = SelPowerCard;
         if (SelPowerCard == 0)
@@ -362,25 +362,25 @@ public class PowerCardManager : MonoBehaviourPunCallbacks
         {
             if (RandoriCard.Instancia.GetJogou(ExtraPoint))
             {
-                judoca.JogPowerCards[judoca.SelPowerCard].Ataque -= Random.Range(1, 5);
-                judoca.JogPowerCards[judoca.SelPowerCard].Defesa -= Random.Range(3, 6);
-                judoca.JogPowerCards[judoca.SelPowerCard].ContraAtaque -= Random.Range(3, 6);
+                judoca.JogPowerCards[judoca.PowerCardsAtivos[judoca.SelPowerCard]].Ataque -= Random.Range(1, 5);
+                judoca.JogPowerCards[judoca.PowerCardsAtivos[judoca.SelPowerCard]].Defesa -= Random.Range(3, 6);
+                judoca.JogPowerCards[judoca.PowerCardsAtivos[judoca.SelPowerCard]].ContraAtaque -= Random.Range(3, 6);
             }
             else
             {
-                judoca.JogPowerCards[judoca.SelPowerCard].Ataque -= Random.Range(3, 6);
-                judoca.JogPowerCards[judoca.SelPowerCard].Defesa -= Random.Range(1, 5);
-                judoca.JogPowerCards[judoca.SelPowerCard].ContraAtaque -= Random.Range(1, 5);
+                judoca.JogPowerCards[judoca.PowerCardsAtivos[judoca.SelPowerCard]].Ataque -= Random.Range(3, 6);
+                judoca.JogPowerCards[judoca.PowerCardsAtivos[judoca.SelPowerCard]].Defesa -= Random.Range(1, 5);
+                judoca.JogPowerCards[judoca.PowerCardsAtivos[judoca.SelPowerCard]].ContraAtaque -= Random.Range(1, 5);
             }
 
-            if (judoca.JogPowerCards[judoca.SelPowerCard].Ataque < 5)
-                judoca.JogPowerCards[judoca.SelPowerCard].Ataque = 5;
+            if (judoca.JogPowerCards[judoca.PowerCardsAtivos[judoca.SelPowerCard]].Ataque < 5)
+                judoca.JogPowerCards[judoca.PowerCardsAtivos[judoca.SelPowerCard]].Ataque = 5;
 
-            if (judoca.JogPowerCards[judoca.SelPowerCard].Defesa < 5)
-                judoca.JogPowerCards[judoca.SelPowerCard].Defesa = 5;
+            if (judoca.JogPowerCards[judoca.PowerCardsAtivos[judoca.SelPowerCard]].Defesa < 5)
+                judoca.JogPowerCards[judoca.PowerCardsAtivos[judoca.SelPowerCard]].Defesa = 5;
 
-            if (judoca.JogPowerCards[judoca.SelPowerCard].ContraAtaque < 5)
-                judoca.JogPowerCards[judoca.SelPowerCard].ContraAtaque = 5;
+            if (judoca.JogPowerCards[judoca.PowerCardsAtivos[judoca.SelPowerCard]].ContraAtaque < 5)
+                judoca.JogPowerCards[judoca.PowerCardsAtivos[judoca.SelPowerCard]].ContraAtaque = 5;
 
 
         }
@@ -400,7 +400,7 @@ public class PowerCardManager : MonoBehaviourPunCallbacks
         int PlayerId = (int)PhotonNetwork.LocalPlayer.CustomProperties["ID"];
 
         byte[] textureObj;
-        Texture2D tex = new Texture2D(1, 1, TextureFormat.RGB24, false);
+        Texture2D tex;
 
         if (RandoriCard.Instancia.vencedorOk > 0)
         {
@@ -413,11 +413,10 @@ public class PowerCardManager : MonoBehaviourPunCallbacks
         else
         {
             textureObj = JsonConvert.DeserializeObject<byte[]>(texture);
+            tex = new Texture2D(1, 1, TextureFormat.RGB24, false);
             tex.LoadImage(textureObj);
             tex.Apply();
         }
-
-        GameObject PowerCard = new GameObject();
 
         bool Judo1meu = (judocaId == PlayerId);
         bool Judo01 = (judocaId == RandoriCard.Instancia.Adversario01Ori);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Threading;
 using System.Linq;
 using Photon.Pun;
@@ -349,14 +350,13 @@ public class Randori : MonoBehaviourPunCallbacks
 
         SoundManager.Instancia.PlaySound("GACHI", 0);
 
-        Thread.Sleep(2000);
-
-        // Start time for the automatic close in Update.
-        inicio = System.DateTime.Now;
+        // Start time for the automatic close in Update, two seconds ahead so the banner stays
+        // two seconds longer.
+        inicio = System.DateTime.Now.AddSeconds(2);
         fim = true;
     }
 
-    private void FinalizarCPL()
+    private IEnumerator FinalizarCPL()
     {
         SoundManager.Instancia.randoriAudioLoop.mute = true;
         SoundManager.Instancia.audioLoop.mute = loopSoundMute;
@@ -364,7 +364,7 @@ public class Randori : MonoBehaviourPunCallbacks
         GameManager.Instancia.isRandori = false;
         GameManager.Instancia.isRandoriSolo = false;
 
-        Thread.Sleep(1000);
+        yield return new WaitForSeconds(1);
         Gachi.SetActive(false);
 
         AreaView(false);
@@ -386,7 +386,7 @@ public class Randori : MonoBehaviourPunCallbacks
             if (Input.GetKeyDown(KeyCode.Escape) || duracao.Seconds >= segundos)
             {
                 fim = false;
-                FinalizarCPL();
+                StartCoroutine(FinalizarCPL());
             }
         }
     }

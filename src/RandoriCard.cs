@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -127,6 +128,9 @@ public class RandoriCard : MonoBehaviourPunCallbacks
 
         // The bot always plays cards 0, 1 and 2.
         PowerCardsAtivosBoot = new int[] { 0, 1, 2 };
+        // The fighters' cards are shown again only once both of this bout's loadouts arrive.
+        PowerCardsAtivos01 = new int[3];
+        PowerCardsAtivos02 = new int[3];
 
         ShowPlacar();
 
@@ -284,10 +288,10 @@ public class RandoriCard : MonoBehaviourPunCallbacks
         Jogou01 = false;
         Jogou02 = false;
 
-        // SetJogou sends an RPC to all. Every client calls this from Pontuacao, so each reset
-        // reaches each client more than once.
-        SetJogou(1, false, 0);
-        SetJogou(2, false, 0);
+        // Every client calls this from Pontuacao, so each one clears its own plays; an RPC to all
+        // would clear a card that a faster fighter has already played for the next round.
+        SetJogouRPC(1, false, 0, 0);
+        SetJogouRPC(2, false, 0, 0);
 
         var meuID = (int)PhotonNetwork.LocalPlayer.CustomProperties["ID"];
         if (meuID != Adversario01Ori && meuID != Adversario02Ori)
@@ -429,7 +433,7 @@ public class RandoriCard : MonoBehaviourPunCallbacks
     }
 
     [PunRPC]
-    private void VoltarRPC(int vencedor, int perdedor)
+    private IEnumerator VoltarRPC(int vencedor, int perdedor)
     {
         var meuID = (int)PhotonNetwork.LocalPlayer.CustomProperties["ID"];
         if (meuID == Adversario01Ori || meuID == Adversario02Ori)
@@ -442,8 +446,8 @@ public class RandoriCard : MonoBehaviourPunCallbacks
         GameManager.Instancia.isRandori = false;
         GameManager.Instancia.isRandoriSolo = false;
 
-        // Blocks the main thread for one second on every client, freezing rendering for that time.
-        System.Threading.Thread.Sleep(1000);
+        // Waits one second on every client before the area closes.
+        yield return new WaitForSeconds(1);
 
         SetActive(false);
         AreaView(false);
@@ -618,7 +622,7 @@ public class RandoriCard : MonoBehaviourPunCallbacks
         SetPlacarRandori(Vencedor, pto);
     }
 
-    private void Pontuacao()
+    private IEnumerator Pontuacao()
     {
         int Vencedor = _vencedor;
         string pto = _pto;
@@ -664,9 +668,8 @@ public class RandoriCard : MonoBehaviourPunCallbacks
             send.GetComponent<RawImage>().texture = Resources.Load<Sprite>("Images/rei").texture;
         }
 
-        // Pauses for two seconds so the referee call stays on screen before the next round. The
-        // main thread is blocked during this.
-        System.Threading.Thread.Sleep(2000);
+        // Waits two seconds so the referee call stays on screen before the next round.
+        yield return new WaitForSeconds(2);
         RestartTimer();
     }
 
@@ -762,7 +765,7 @@ public class RandoriCard : MonoBehaviourPunCallbacks
         var meuID = (int)PhotonNetwork.LocalPlayer.CustomProperties["ID"];
 
         int powerCard = GameManager.Instancia.GetJudoca().SelPowerCard;
-        GameManager.Instancia.GetJudoca().AddPowerCardRandori(powerCard);
+        GameManager.Instancia.GetJudoca().AddPowerCardRandori(GameManager.Instancia.GetJudoca().PowerCardsAtivos[powerCard]);
 
         PowerCardManager.Instancia.PlayCard(meuID, 0);
 
@@ -849,7 +852,7 @@ public class RandoriCard : MonoBehaviourPunCallbacks
                     Finalizar(vencedorOk);
                     return;
                 }
-                Pontuacao();
+                StartCoroutine(Pontuacao());
             }
 
         }

@@ -185,6 +185,8 @@ public class DuplaTests
         ana.Esperar("AreaRandoriCard [mostra]", marca);
         ana.Esperar("AreaRandoriCard/Card0101/Panel/ImgTecnica (imagem): ", marca);
         bia.Esperar("AreaRandoriCard/Card0101/Panel/ImgTecnica (imagem): ", dupla.MarcaBia);
+        // G13 na luta: a troca pula as cartas dos outros dois espaços
+        PowerCardTests.TrocarCartas(ana, new[] { "Card0101", "Card0102", "Card0103" }, "imgChange01", new[] { 1, 2, 3 }.Select(i => "AreaRandoriCard/Card010" + i + "/Panel/ImgTecnica (imagem): ").ToArray());
         for (int rodada = 1; rodada <= 3; rodada++)
         {
             var r = ana.Marca;

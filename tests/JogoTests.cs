@@ -299,6 +299,52 @@ public class JogoSoloTests
 
 public class PowerCardTests
 {
+    static readonly string[] Tecnicas = { "moroteseoinage", "uchimata", "taiotoshi", "taniotoshi", "osotogari", "uranage", "sotomakikomi", "yokoshihogatame", "tateshihogatame", "kesagatame" };
+
+    /// <summary>
+    /// The change's rule: the next of the ten cards, wrapping, that the other two slots do not hold;
+    /// <paramref name="falha"/> leaves out the slot numbered as the card instead of the selected one.
+    /// </summary>
+    static int Troca(int[] ativos, int slot, bool falha)
+    {
+        int carta = ativos[slot];
+        do carta = (carta + 1) % Tecnicas.Length;
+        while (Enumerable.Range(0, 3).Any(k => k != (falha ? ativos[slot] : slot) && ativos[k] == carta));
+        return carta;
+    }
+
+    /// <summary>
+    /// Changes cards, slot by slot, up to a change that leaving out the wrong slot would get wrong;
+    /// after each one the three technique images follow the rule.
+    /// </summary>
+    public static void TrocarCartas(Jogador j, string[] selecao, string trocar, string[] imagens)
+    {
+        int[] Ativos() => imagens.Select(i => System.Array.IndexOf(Tecnicas, j.Ultima(i).Split('/').Last())).ToArray();
+        var caminhos = new System.Collections.Generic.Queue<(int[] ativos, int[] slots)>();
+        caminhos.Enqueue((Ativos(), new int[0]));
+        var vistos = new System.Collections.Generic.HashSet<string>();
+        int[] plano = null;
+        while (plano == null)
+        {
+            var (ativos, slots) = caminhos.Dequeue();
+            for (int s = 0; s < 3 && plano == null; s++)
+            {
+                var proximo = (int[])ativos.Clone();
+                proximo[s] = Troca(ativos, s, false);
+                if (proximo[s] != Troca(ativos, s, true)) plano = slots.Append(s).ToArray();
+                else if (vistos.Add(string.Join(",", proximo))) caminhos.Enqueue((proximo, slots.Append(s).ToArray()));
+            }
+        }
+        var esperado = Ativos();
+        foreach (var s in plano)
+        {
+            esperado[s] = Troca(esperado, s, false);
+            j.Executar("click " + selecao[s], "click " + trocar);
+            for (int t = 0; t < 100 && !Ativos().SequenceEqual(esperado); t++) System.Threading.Thread.Sleep(100);
+            Assert.Equal(esperado, Ativos());
+        }
+    }
+
     [Fact]
     public void G13_cartas_ativas_selecao_troca_e_tipo_de_luta()
     {
@@ -311,6 +357,8 @@ public class PowerCardTests
         marca = ana.Executar("click imgChange");
         ana.Esperar("PainelPowerCards/CP02/Panel/ImgTecnicaCP02 (imagem): ", marca);
         Assert.NotEqual(imagem, ana.Ultima("PainelPowerCards/CP02/Panel/ImgTecnicaCP02 (imagem): "));
+        // A troca pula as cartas dos outros dois espaços, qualquer que seja o número da carta
+        TrocarCartas(ana, new[] { "CP01", "CP02", "CP03" }, "imgChange", new[] { 1, 2, 3 }.Select(i => "PainelPowerCards/CP0" + i + "/Panel/ImgTecnicaCP0" + i + " (imagem): ").ToArray());
         marca = ana.Executar("click imgTipoRandori");
         Assert.Contains("PainelPowerCards/CheckDado [mostra]", ana.Linhas.Skip(marca));
         marca = ana.Executar("click imgTipoRandoriCard");

@@ -288,7 +288,7 @@ public class CardManager : MonoBehaviourPunCallbacks
     {
         // Images load from a Resources folder chosen by category 1 to 4; any other category loads
         // the "nenhuma" image from Images.
-        Texture2D imagem = new Texture2D(1,1);
+        Texture2D imagem;
 
         if (!string.IsNullOrEmpty(imgNom))
         {

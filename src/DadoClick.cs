@@ -16,6 +16,7 @@ public class DadoClick : MonoBehaviourPunCallbacks, IPointerDownHandler
 
     private bool jogar = false;
     private int i = 0;
+    private float proximaFace = 0;
 
     public void OnPointerDown(PointerEventData eventData)
     {
@@ -26,8 +27,8 @@ public class DadoClick : MonoBehaviourPunCallbacks, IPointerDownHandler
         // Verifica se deste q está dentro da Área do Dado
         if (eventData.hovered.ToList().FindIndex(x => x.name.Contains("Dado")) == -1) return;
 
-        // Random.Range with ints excludes the upper bound, so the animation runs for 5 to 9
-        // frames.
+        // Random.Range with ints excludes the upper bound, so the animation shows 5 to 9
+        // faces.
         i = Random.Range(5, 10);
         this.jogar = true;
 
@@ -46,14 +47,15 @@ public class DadoClick : MonoBehaviourPunCallbacks, IPointerDownHandler
     // Update is called once per frame
     void Update()
     {
-        if (jogar)
+        // A new face every 100 ms, without holding up the frame.
+        if (jogar && Time.time >= proximaFace)
         {
             i--;
             // Gives a face from 1 to 6; the face shown on the last frame is the result.
             int dado = Random.Range(1, 7);
             string varDado = "dado0" + dado;
             transform.GetComponent<Image>().sprite = Resources.Load<Sprite>("Images/" + varDado);
-            Thread.Sleep(100);
+            proximaFace = Time.time + 0.1f;
             if (i <= 0)
             {
                 jogar = false;

@@ -19,6 +19,7 @@ public class DadoControle : MonoBehaviourPunCallbacks
     private int i;
     private int numFinal;
     private GameObject judoca;
+    private float proximaFace = 0;
     private int timeCtrl = 20;
 
     private bool ctrlJogada = false;
@@ -80,7 +81,7 @@ public class DadoControle : MonoBehaviourPunCallbacks
         numFinal = num;
         judoca = GameManager.Instancia.GetPlacar(ator);
         judoca.transform.Find("Dado").gameObject.SetActive(true);
-        // Replay for 10 frames; the last frame shows the real result sent by the roller.
+        // Replay 10 faces; the last one shows the real result sent by the roller.
         i = 10;
         this.jogarAdv = true;
 
@@ -97,7 +98,8 @@ public class DadoControle : MonoBehaviourPunCallbacks
     // Update is called once per frame
     void Update()
     {
-        if (jogarAdv)
+        // A new face every 100 ms, without holding up the frame.
+        if (jogarAdv && Time.time >= proximaFace)
         {
             i--;
             int dado = UnityEngine.Random.Range(1, 7);
@@ -107,7 +109,7 @@ public class DadoControle : MonoBehaviourPunCallbacks
             }
             string varDado = "dado0" + dado;
             judoca.transform.Find("Dado").GetComponentInChildren<Image>().sprite = Resources.Load<Sprite>("Images/" + varDado);
-            Thread.Sleep(100);
+            proximaFace = Time.time + 0.1f;
             if (i <= 0)
             {
                 jogarAdv = false;
@@ -121,9 +123,10 @@ public class DadoControle : MonoBehaviourPunCallbacks
             // received the RPC.
             if (intervalo.TotalSeconds >= timeCtrl)
             {
-                // Cleared before sending, so each timer start leads to only one check.
+                // Cleared before the check, so each timer start leads to only one check, which
+                // only the room's owner makes, so the turn passes once.
                 ctrlJogada = false;
-                photonView.RPC("VerificarJogadorRPC", RpcTarget.All);
+                if (GestorDeRede.Instancia.DonoDaSala()) VerificarJogadorRPC();
             }
         }
     }

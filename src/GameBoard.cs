@@ -175,7 +175,7 @@ public class GameBoard : MonoBehaviourPunCallbacks
         this.MeuAvatar.GetComponent<Image>().sprite = Resources.Load<Sprite>(GestorDeRede.Instancia.GetAvatar(atorNew));
         GameManager.Instancia.jogadorAtual = 1;
 
-        SetJudocaPosInicio(0);
+        SetJudocaPosInicio(atorNew);
         // A player joining a game already in progress asks the owner to resend the board and
         // scores.
         if (GestorDeRede.Instancia.EmAndamento) { AjustaEmAndamento(atorNew); GameManager.Instancia.SetMsg(true, GameManager.Instancia.GetNome(0) + " entrou!"); }
@@ -224,7 +224,8 @@ public class GameBoard : MonoBehaviourPunCallbacks
     {
         // Score replies are meant for the new player only.
         if ((int)PhotonNetwork.LocalPlayer.CustomProperties["ID"] != novoAtor) return;
-        SetJudocaPosInicio(atorCorrente);
+        // Only on the new player's screen: the others keep their place on theirs.
+        SetJudocaPosInicioRPC(atorCorrente);
 
         Judoca _athlete = GameManager.Instancia.GetJudoca(atorCorrente);
         _athlete.Ippon = ippon;
@@ -613,14 +614,7 @@ public class GameBoard : MonoBehaviourPunCallbacks
 
             while (seguir)
             {
-                // Both reseeds reset Unity's global random state from the clock, which also
-                // changes later Random.Range draws anywhere in the game. The second seed uses
-                // integer division, so 999 ms gives 499.
-                UnityEngine.Random.InitState(DateTime.Now.Millisecond);
-
                 j = UnityEngine.Random.Range(1, 6);
-
-                UnityEngine.Random.InitState(Convert.ToInt32((float)(DateTime.Now.Millisecond / 2)));
 
                 // The loop always draws at least 30 times and keeps drawing while the result
                 // equals the previous attempt's category, so a retry for the same tile does not
@@ -1260,7 +1254,7 @@ public class GameBoard : MonoBehaviourPunCallbacks
         int _catIdf;
         if (tatame == "?" || string.IsNullOrEmpty(tatame))
         {
-            _catIdf = UnityEngine.Random.Range(1, 5);
+            return GetCategoriaDes(UnityEngine.Random.Range(1, 5));
         }
         else
         {
@@ -1439,7 +1433,9 @@ public class GameBoard : MonoBehaviourPunCallbacks
     {
         string host = "https://obreniaapi.herokuapp.com";
 
-        UnityWebRequest webRequest = UnityWebRequest.Post(host + servico, dados);
+        // The request is disposed when the routine ends, for every outcome, including errors,
+        // which only reach the log, and a handler that throws.
+        using UnityWebRequest webRequest = UnityWebRequest.Post(host + servico, dados);
 
         yield return webRequest.SendWebRequest();
         switch (webRequest.result)
@@ -1586,7 +1582,7 @@ public class GameBoard : MonoBehaviourPunCallbacks
                         catImage = "Images/logo";
                     }
 
-                    Texture2D texture = new Texture2D(1, 1); // Create a sample texture.
+                    Texture2D texture;
                     // The sprite is loaded from Resources whether or not the card has an image
                     // name. imgNull only tells CardManager how to show it.
                     texture = Resources.Load<Sprite>(catImage).texture;
@@ -1666,8 +1662,6 @@ public class GameBoard : MonoBehaviourPunCallbacks
 
                 break;
         }
-        // The request is disposed for every outcome, including errors, which only reach the log.
-        webRequest.Dispose();
     }
 
     private void GetImage(int idf)
@@ -1711,7 +1705,7 @@ public class GameBoard : MonoBehaviourPunCallbacks
         StartCoroutine(Post("/api/judocardresp/findallnome", dados, "RESP"));
     }
 
-    public void SetInicioResposta()
+    public IEnumerator SetInicioResposta()
     {
         inicioResposta = DateTime.Now;
         var atorAtual = (int)PhotonNetwork.LocalPlayer.CustomProperties["ID"];
@@ -1724,8 +1718,10 @@ public class GameBoard : MonoBehaviourPunCallbacks
             CardManager.Instancia.SetCard(true, 0);
             if (Randori.Instancia.respondendo == 2)
             {
-                // This blocks the calling thread for three seconds before scoring.
-                Thread.Sleep(3000);
+                // Waits three seconds before scoring; meanwhile a click on the answers does not
+                // answer for the bot.
+                respondendo = false;
+                yield return new WaitForSeconds(3);
                 var _resp = Respostas.FindIndex(x => x.Correto == "S");
                 if (UnityEngine.Random.Range(1, 10) > 7)
                 {
@@ -1759,12 +1755,12 @@ public class GameBoard : MonoBehaviourPunCallbacks
             Respostas[a] = Respostas[c];
             Respostas[c] = b;
         }
-        var repetir = pPsai > 4 && Respostas.FindAll(x => x.Correto == "S").Count() > 1;
+        var repetir = Respostas.Count > 4 && Respostas.FindAll(x => x.Correto == "S").Count() > 1;
         while (repetir)
         {
             var remover = Respostas.FindIndex(x => x.Correto == "S");
             Respostas.RemoveAt(remover);
-            repetir = pPsai > 4 && Respostas.FindAll(x => x.Correto == "S").Count() > 1;
+            repetir = Respostas.Count > 4 && Respostas.FindAll(x => x.Correto == "S").Count() > 1;
         }
 
         int pRemover = Respostas.Count;
@@ -1784,7 +1780,7 @@ public class GameBoard : MonoBehaviourPunCallbacks
             CardManager.Instancia.SetImage(true);
         }
 
-        SetInicioResposta();
+        StartCoroutine(SetInicioResposta());
     }
 
     public List<RespCards> GetRespostas()

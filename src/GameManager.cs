@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -523,13 +524,13 @@ public class GameManager : MonoBehaviourPunCallbacks
     }
 
     [PunRPC]
-    void SetPlacarVerAtorRPC(string ponto, bool promover, int ator)
+    IEnumerator SetPlacarVerAtorRPC(string ponto, bool promover, int ator)
     {
 
 		int atorAtual = (int)PhotonNetwork.LocalPlayer.CustomProperties ["ID"];
 
 		if (atorAtual != ator) {
-   			return;
+   			yield break;
 		}
 
 		bool respSurpresa = GameBoard.Instancia.respSurpresa;
@@ -602,7 +603,7 @@ public class GameManager : MonoBehaviourPunCallbacks
         }
 
         if (promoveJudoca == true) {
-            Thread.Sleep(500);
+            yield return new WaitForSeconds(0.5f);
 
             string arqImgFaixa = "Faixas/promocao";
             switch (judoca.Faixa)
@@ -631,7 +632,7 @@ public class GameManager : MonoBehaviourPunCallbacks
             }
             ponto = "FAIXA" + arqImgFaixa;
 
-            Thread.Sleep(1000);
+            yield return new WaitForSeconds(1);
             SoundManager.Instancia.PlaySound("OMEDETO", 0);
                    
         }
@@ -886,7 +887,7 @@ public class GameManager : MonoBehaviourPunCallbacks
 	}
 
 	[PunRPC]
-	void GameOverRPC(int ator)
+	IEnumerator GameOverRPC(int ator)
 	{
 		isGameOver = true;
 
@@ -910,7 +911,7 @@ public class GameManager : MonoBehaviourPunCallbacks
 		if (atorlocal == ator) {
 			SoundManager.Instancia.winnerLoop.mute = !SoundManager.Instancia.isOn ();
 
-			Thread.Sleep(1000);
+			yield return new WaitForSeconds(1);
 			SoundManager.Instancia.PlaySound("OMEDETO", 0);
 
 		} else {

@@ -423,6 +423,10 @@ public class Judoca : MonoBehaviourPunCallbacks
                             RandoriCard.Instancia.Iniciar(jogador);
                         }  
                     }
+                    else
+                    {
+                        Resp = false;
+                    }
                 }
                 else
                 {

@@ -13,6 +13,7 @@ public class JudocaPlacar : MonoBehaviourPunCallbacks
     private int i;
     private int numFinal;
     private GameObject judoca;
+    private float proximaFace = 0;
 
     public void JogaDado(int num)
     {
@@ -25,10 +26,13 @@ public class JudocaPlacar : MonoBehaviourPunCallbacks
     [PunRPC]
     void DadosJudocaRPC(int ator, int num)
     {
+        // A roll still running on another scoreboard ends there first.
+        if (jogar) judoca.transform.Find("Dado").gameObject.SetActive(false);
         judoca = GameManager.Instancia.GetPlacar(ator);
         judoca.transform.Find("Dado").gameObject.SetActive(true);
 
-        // Ten frames of random faces; the tenth always shows the real result.
+        // Ten faces; the tenth always shows the real result, which stays one more step before
+        // the die hides.
         i = 10;
         jogar = true;
         numFinal = num;
@@ -36,7 +40,7 @@ public class JudocaPlacar : MonoBehaviourPunCallbacks
 
     void Update()
     {
-        if (jogar)
+        if (jogar && Time.time >= proximaFace)
         {
             i = i - 1;
             int num = Random.Range(1, 7);
@@ -50,10 +54,9 @@ public class JudocaPlacar : MonoBehaviourPunCallbacks
             string imagem = "dado0" + num.ToString();
             judoca.transform.Find("Dado").GetComponentInChildren<Image>().sprite = Resources.Load<Sprite>("Images/" + imagem);
 
-            // Blocks the main thread for 100 ms, so the animation lasts about one second and the
-            // whole game freezes for that time.
-            Thread.Sleep(100);
-            if (i <= 0) { jogar = false;
+            // A new face every 100 ms, so the animation lasts about one second.
+            proximaFace = Time.time + 0.1f;
+            if (i < 0) { jogar = false;
                 judoca.transform.Find("Dado").gameObject.SetActive(false);
             }
 

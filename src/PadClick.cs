@@ -327,8 +327,8 @@ public class PadClick : MonoBehaviourPunCallbacks, IPointerDownHandler, IPointer
         _startTime = Time.time;
         Vector3 inicio = transformPosicao.position;
 
-        // Substring(5, 2) throws on a name shorter than seven characters, such as "INICIAL".
-        switch (tatame.Substring(5, 2))
+        // A name of five characters has no side code.
+        switch (tatame.Length > 5 ? tatame.Substring(5, 2) : "")
         {
             case "AV":
                 inicio.y = inicio.y + 50;

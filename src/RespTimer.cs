@@ -33,9 +33,6 @@ public class RespTimer : MonoBehaviour
     public void Iniciar()
     {
         Inicio = DateTime.Now;
-        // Blocks the main thread for one second. Inicio was set before the pause, so this second
-        // counts against the answer time.
-        System.Threading.Thread.Sleep(1000);
         TimerOn = true;
     }
 
@@ -55,9 +52,8 @@ public class RespTimer : MonoBehaviour
         if (TimerOn)
         {
             TimeSpan interval = DateTime.Now - Inicio;
-            // interval.Seconds is the 0–59 seconds part, not the total time. A limit of 60 or more
-            // never fires, and Escape forces a timeout.
-            if (Input.GetKeyDown(KeyCode.Escape) || interval.Seconds >= Tempo)
+            // Escape forces a timeout.
+            if (Input.GetKeyDown(KeyCode.Escape) || interval.TotalSeconds >= Tempo)
             {
                 TimerOn = false;
                 TempoFim();

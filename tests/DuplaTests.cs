@@ -121,6 +121,39 @@ public class DuplaTests
     }
 
     [Fact]
+    public void G4_o_tatame_de_outro_judoca_antes_do_ultimo_passo_e_recusado()
+    {
+        using var dupla = new Dupla(JogoTests.Dados());
+        var (ana, bia) = (dupla.Ana, dupla.Bia);
+        Turno(ana, bia);
+        Turno(bia, ana);
+        for (int i = 0; i < 10; i++)
+        {
+            var marca = ana.Marca;
+            var marcaBia = bia.Marca;
+            int dado = ana.Dado();
+            var tatameBia = Dupla.Tatame(bia);
+            var evitar = new HashSet<string>(Surpresas) { tatameBia ?? "" };
+            var rota = tatameBia == null ? null : Enumerable.Range(1, dado - 1).Select(k => ana.Rota(k, evitar, tatameBia)).FirstOrDefault(r => r != null);
+            if (rota != null)
+            {
+                rota.Take(rota.Count - 1).ToList().ForEach(seta => ana.Executar("click " + seta));
+                var passo = ana.Executar("click " + rota.Last());
+                Assert.Contains("som: NO", ana.Linhas.Skip(passo));
+                Assert.NotEqual(tatameBia, Dupla.Tatame(ana));
+                return;
+            }
+            ana.Andar(dado, evitar);
+            ana.Responder(true, marca);
+            ana.Esperar("PointPanel [mostra]", marca);
+            ana.Executar("click PointImage");
+            bia.Esperar("Rodape: SUA VEZ", marcaBia);
+            Turno(bia, ana);
+        }
+        Assert.Fail("Ana não passou pelo tatame de Bia");
+    }
+
+    [Fact]
     public void G11_G21_luta_de_dados_melhor_de_tres_e_fechar_bloqueado()
     {
         using var dupla = new Dupla(JogoTests.Dados());
@@ -213,12 +246,16 @@ public class DuplaTests
         using var dupla = new Dupla(JogoTests.Dados());
         var (ana, bia) = (dupla.Ana, dupla.Bia);
         Turno(ana, bia);
+        var posicaoAna = ana.Ultima("Status: ");
         using var caio = new Jogador("Caio");
         caio.Area(false, classe: 3);
         caio.Esperar("MeuNome: Caio");
         caio.Esperar("Jogador_01/Ippon/Ponto: 1");
         caio.Esperar(ana.Ultima("Tat07: "));
         ana.Esperar("MsgPanel/Msg: Caio entrou!");
+        // Só quem chega começa no início: Ana fica no tatame em que está
+        ana.Executar("wait 0.5");
+        Assert.Equal(posicaoAna, ana.Ultima("Status: "));
         // G19: o dono vê o botão e reenvia o tabuleiro; quem está na vez recebe o dado de novo
         ana.Esperar("Restart [mostra]");
         var marcas = new[] { ana.Marca, bia.Marca, caio.Marca };
@@ -232,6 +269,10 @@ public class DuplaTests
         bia.Esperar("Application.Quit");
         ana.Esperar("Rodape: (3) Verificando jogadores ativos...", marca, 90);
         // Caio, que vem depois de quem saiu, não perde a vez: Bia, Caio, Ana, a contagem, Caio
-        caio.Esperar("Rodape: SUA VEZ", caio.Indice("Rodape: (3) Verificando jogadores ativos...", marcaCaio, 90));
+        var vezCaio = caio.Indice("Rodape: SUA VEZ", caio.Indice("Rodape: (3) Verificando jogadores ativos...", marcaCaio, 90));
+        // A vez passa uma vez só e fica com Caio
+        caio.Executar("wait 1");
+        Assert.Equal("Rodape: SUA VEZ", caio.Ultima("Rodape: ", vezCaio));
+        Assert.Equal("Rodape: Caio está jogando", ana.Ultima("Rodape: "));
     }
 }

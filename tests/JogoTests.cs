@@ -100,7 +100,7 @@ public class JogoSoloTests
         using var ana = Jogador.Solo();
         var cartas = ana.Ultima("PainelPowerCards/CP01/Power01: ");
         var marca = Jogada(ana);
-        ana.Responder(true, marca, 5);
+        ana.Responder(true, marca, 6);
         ana.Esperar("som: WAZARI", marca);
         ana.Esperar("PointPanel/PointImage (imagem): Images/wazari", marca);
         ana.Esperar("PointPanel [esconde]", marca);
@@ -108,7 +108,7 @@ public class JogoSoloTests
         Assert.NotEqual(cartas, ana.Ultima("PainelPowerCards/CP01/Power01: "));
 
         marca = Jogada(ana);
-        ana.Responder(true, marca, 5);
+        ana.Responder(true, marca, 6);
         ana.Esperar("PointPanel/PointImage (imagem): Images/ippon", marca);
         ana.Esperar("PointPanel [esconde]", marca);
         Assert.Equal("1 0 0", Placar(ana));

@@ -28,6 +28,7 @@ public class ClickChatHis : MonoBehaviour, IPointerDownHandler
         try
         {
             _panelChat.SetActive(false);
+            timerOn = false;
         }
         catch
         {

@@ -33,6 +33,7 @@ public class ClickMsg : MonoBehaviour, IPointerDownHandler
         {
             ChatTexto.gameObject.SetActive(false);
             GameChat.SetActive(false);
+            timerOn = false;
         }
         catch
         {

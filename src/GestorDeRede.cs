@@ -168,7 +168,7 @@ public class GestorDeRede : MonoBehaviourPunCallbacks
     IEnumerator PostStart(string servico, WWWForm dados, string controle )
     {
         string url = GestorDeRede.urlService; 
-        UnityWebRequest webRequest = UnityWebRequest.Post(url + servico, dados);
+        using UnityWebRequest webRequest = UnityWebRequest.Post(url + servico, dados);
         yield return webRequest.SendWebRequest();
         switch (webRequest.result)
         {
@@ -239,15 +239,15 @@ public class GestorDeRede : MonoBehaviourPunCallbacks
             case UnityWebRequest.Result.ProtocolError:
                 break;
         }
-        webRequest.Dispose();
 
     }
     private void SetCategorias(string nomeSala)
     {
         int ix;
 
-        // nomeSala must equal an area key in confArea. When no key matches, the earlier quantities
-        // and timers stay unchanged.
+        // nomeSala must equal an area key in confArea. When no key matches, or the areas or the
+        // categories have not arrived, the earlier quantities and timers stay unchanged.
+        if (this.confArea == null || this.listaCategorias == null) return;
         ix = Array.FindIndex(this.confArea.areas, x => x.area == nomeSala);
         if (ix != -1)
         {
@@ -356,12 +356,12 @@ public class GestorDeRede : MonoBehaviourPunCallbacks
     }
     public int GetAvatarNumber(int actorNumber)
     {  
-        // Actor numbers above 4 are clamped to 4. A missing property or a PlayerList position out
-        // of range falls back to the local AvatarJogadores value.
+        // Actor numbers above 4 are clamped to 4. A missing property or an actor no longer in the
+        // room falls back to the local AvatarJogadores value.
         if (actorNumber > 4) actorNumber = 4;
         try
         {
-            return (int)PhotonNetwork.PlayerList[actorNumber-1].CustomProperties["Avatar"];
+            return (int)Array.Find(PhotonNetwork.PlayerList, x => x.ActorNumber == actorNumber).CustomProperties["Avatar"];
         }
         catch 
         {
@@ -381,7 +381,7 @@ public class GestorDeRede : MonoBehaviourPunCallbacks
 		{
             try
             {
-                num_avatar = (int)PhotonNetwork.PlayerList[actorNumber - 1].CustomProperties["Avatar"];
+                num_avatar = (int)Array.Find(PhotonNetwork.PlayerList, x => x.ActorNumber == actorNumber).CustomProperties["Avatar"];
             }
             catch
             {
@@ -601,7 +601,7 @@ public class GestorDeRede : MonoBehaviourPunCallbacks
 
         Hashtable num = new Hashtable();
         num.Add("ID", qdejog);
-        PhotonNetwork.PlayerList[qdejog-1].CustomProperties = num;
+        PhotonNetwork.LocalPlayer.CustomProperties = num;
         SetCategorias(GetNomeSala());
 
         PhotonNetwork.LoadLevel(nomeCena);

@@ -230,7 +230,7 @@ public class StatManager : MonoBehaviourPunCallbacks
         for (int i = 1; i <= qdeJogadores; i++)
         {
             string ch = (i == qdeJogadores ? "" : ",");
-            gb_judoca = gb_judoca + "\"" + PhotonNetwork.PlayerList[i - 1].NickName + "\"" + ch;
+            gb_judoca = gb_judoca + JsonConvert.SerializeObject(PhotonNetwork.PlayerList[i - 1].NickName) + ch;
             gb_avatar = gb_avatar + "\"" + GestorDeRede.Instancia.GetAvatar(i, false) + "\"" + ch;
         }
 
@@ -299,7 +299,7 @@ public class StatManager : MonoBehaviourPunCallbacks
         // When SaveData is false nothing is sent. Failed requests are dropped with no retry.
         if (GestorDeRede.Instancia.SaveData)
         {
-            UnityWebRequest webRequest = UnityWebRequest.Post(urlWeb + servico, dados);
+            using UnityWebRequest webRequest = UnityWebRequest.Post(urlWeb + servico, dados);
             yield return webRequest.SendWebRequest();
             switch (webRequest.result)
             {
@@ -324,7 +324,6 @@ public class StatManager : MonoBehaviourPunCallbacks
                     }
                     break;
             }
-            webRequest.Dispose();
         }
     }
 

@@ -20,13 +20,16 @@ public class LobbyTests
     {
         var dados = Servidor.Dados();
         dados["configuracoes"][0]["CfgVlrStr"] = "Versão 4.00";
+        // Sem a configuração das áreas (17) a área ainda é criada, com o estoque e os tempos padrão
+        ((Newtonsoft.Json.Linq.JArray)dados["configuracoes"]).RemoveAt(2);
         using var servidor = new Servidor(dados);
         using var ana = new Jogador("Ana");
         ana.Esperar("GestorDeRede/PanelMsg [mostra]");
         ana.Executar("wait 1");
         Assert.DoesNotContain("Log: Conexão bem sucedida!", ana.Linhas);
         ana.Enviar("click OkVersao");
-        ana.Esperar("Log: Conexão bem sucedida!");
+        ana.Area(true);
+        ana.Esperar("GestorDeRede/Jogador01/Nick: 1 - Ana");
     }
 
     [Fact]
@@ -84,6 +87,13 @@ public class LobbyTests
             }
             jogadores[4].Area(false);
             jogadores[4].Esperar("GestorDeRede/Msg: Área cheia !!!");
+            // L6: com a área desfalcada de J2, J3 e J4 também abrem o jogo
+            jogadores[1].Enviar("click SairArea");
+            servidor.Esperar("relay: AREA01 ator 2 saiu");
+            jogadores[0].Executar("click Comecar");
+            jogadores[0].Esperar("Rodape: SUA VEZ");
+            jogadores[2].Esperar("Rodape: J1 está jogando");
+            jogadores[3].Esperar("Rodape: J1 está jogando");
         }
         finally { jogadores.ForEach(j => j.Dispose()); }
     }

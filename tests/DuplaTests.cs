@@ -59,6 +59,7 @@ public class DuplaTests
                 ana.Andar(dado, new HashSet<string>(Surpresas) { Dupla.Tatame(bia) ?? "" });
                 ana.Responder(true, marca);
                 ana.Esperar("PointPanel [esconde]", marca);
+                bia.Esperar("Rodape: SUA VEZ", marcaBia);
                 Turno(bia, ana);
                 continue;
             }

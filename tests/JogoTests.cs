@@ -205,7 +205,8 @@ public class JogoSoloTests
             System.Threading.Thread.Sleep(500);
             if (!ana.Linhas.Skip(marca).Contains("som: SHIAI"))
             {
-                ana.Responder(true, marca);
+                // Errada: sem ippons a faixa preta não encerra a partida antes de uma luta
+                ana.Responder(false, marca);
                 ana.Esperar("PointPanel [mostra]", marca);
                 marca = ana.Executar("click PointImage");
                 if (alvo == null) continue;

@@ -1375,11 +1375,12 @@ public class GameBoard : MonoBehaviourPunCallbacks
         int atorAtual = (int)PhotonNetwork.LocalPlayer.CustomProperties["ID"];
         int retorno = 0;
         int atoresB = 0;
-        int playerCount = PhotonNetwork.PlayerList.Length;
         string tatam = Tatame[posLin, posCol].Substring(0, 5);
 
-        for (int i = 1; i <= playerCount; i++)
+        // The players in the room, by actor number: one who left leaves a gap in the numbers.
+        foreach (var jogador in PhotonNetwork.PlayerList)
         {
+            int i = jogador.ActorNumber;
             var judoca = GameManager.Instancia.GetJudoca(i);
             string tatamejud;
             // Players who are off the board never match a tile.

@@ -318,7 +318,7 @@ public class PowerCardTests
     /// Changes cards, slot by slot, up to a change that leaving out the wrong slot would get wrong;
     /// after each one the three technique images follow the rule.
     /// </summary>
-    public static void TrocarCartas(Jogador j, string[] selecao, string trocar, string[] imagens)
+    internal static void TrocarCartas(Jogador j, string[] selecao, string trocar, string[] imagens)
     {
         int[] Ativos() => imagens.Select(i => System.Array.IndexOf(Tecnicas, j.Ultima(i).Split('/').Last())).ToArray();
         var caminhos = new System.Collections.Generic.Queue<(int[] ativos, int[] slots)>();

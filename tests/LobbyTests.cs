@@ -94,6 +94,11 @@ public class LobbyTests
             jogadores[0].Esperar("Rodape: SUA VEZ");
             jogadores[2].Esperar("Rodape: J1 está jogando");
             jogadores[3].Esperar("Rodape: J1 está jogando");
+            // O judoca de quem saiu não fica no primeiro tatame
+            jogadores[0].Dado();
+            var passo = jogadores[0].Executar("click PadRight");
+            Assert.Contains("Status: Lin: 01 Col: 01", jogadores[0].Linhas.Skip(passo));
+            Assert.DoesNotContain("som: SHIAI", jogadores[0].Linhas.Skip(passo));
         }
         finally { jogadores.ForEach(j => j.Dispose()); }
     }

@@ -96,7 +96,8 @@ public class ClickCardRandori : MonoBehaviour, IPointerDownHandler
                 RandoriCard.Instancia.CarregarCardsAtivos(RandoriCard.Instancia.Adversario01Ori, RandoriCard.Instancia.Adversario02Ori);
             }
 
-            if (ethis.FindIndex(x => x.name.Contains("imgSend01")) != -1)
+            // Once the bout has ended, its last second shows the bow on the button but plays nothing.
+            if (ethis.FindIndex(x => x.name.Contains("imgSend01")) != -1 && GameManager.Instancia.isRandori)
             {
                 RandoriCard.Instancia.SendRandori(false);
             }

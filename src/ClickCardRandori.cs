@@ -65,9 +65,9 @@ public class ClickCardRandori : MonoBehaviour, IPointerDownHandler
                 // cards, slots {1,2,3} and slot 0 selected, it gives 4; with slots {4,2,3}, it
                 // gives 0.
                 int aux = player1.PowerCardsAtivos[GameManager.Instancia.GetJudoca(0).SelPowerCard];
-                int aux1 = GameManager.Instancia.GetJudoca(0).SelPowerCard == 0 ? 999 : player1.PowerCardsAtivos[0];
-                int aux2 = GameManager.Instancia.GetJudoca(0).SelPowerCard == 1 ? 999 : player1.PowerCardsAtivos[1];
-                int aux3 = GameManager.Instancia.GetJudoca(0).SelPowerCard == 2 ? 999 : player1.PowerCardsAtivos[2];
+                int aux1 = player1.SelPowerCard == 0 ? 999 : player1.PowerCardsAtivos[0];
+                int aux2 = player1.SelPowerCard == 1 ? 999 : player1.PowerCardsAtivos[1];
+                int aux3 = player1.SelPowerCard == 2 ? 999 : player1.PowerCardsAtivos[2];
                 bool contine = false;
 
                 // If every other index is held by the other slots the loop comes back to the

@@ -94,9 +94,9 @@ public class ClickRandori : MonoBehaviour, IPointerDownHandler
 
                 Judoca player1 = GameManager.Instancia.GetJudoca(0);
                 int aux = player1.PowerCardsAtivos[GameManager.Instancia.GetJudoca(0).SelPowerCard];
-                int aux1 = GameManager.Instancia.GetJudoca(0).SelPowerCard == 0 ? 999 : player1.PowerCardsAtivos[0];
-                int aux2 = GameManager.Instancia.GetJudoca(0).SelPowerCard == 1 ? 999 : player1.PowerCardsAtivos[1];
-                int aux3 = GameManager.Instancia.GetJudoca(0).SelPowerCard == 2 ? 999 : player1.PowerCardsAtivos[2];
+                int aux1 = player1.SelPowerCard == 0 ? 999 : player1.PowerCardsAtivos[0];
+                int aux2 = player1.SelPowerCard == 1 ? 999 : player1.PowerCardsAtivos[1];
+                int aux3 = player1.SelPowerCard == 2 ? 999 : player1.PowerCardsAtivos[2];
                 bool contine = false;
 
                 while (!contine) // repetir se encontar outra

@@ -360,27 +360,28 @@ public class PowerCardManager : MonoBehaviourPunCallbacks
 
         if (ExtraPoint > 0)
         {
+            GameBoard.PowerCard powerCard = judoca.JogPowerCards[judoca.PowerCardsAtivos[judoca.SelPowerCard]];
             if (RandoriCard.Instancia.GetJogou(ExtraPoint))
             {
-                judoca.JogPowerCards[judoca.PowerCardsAtivos[judoca.SelPowerCard]].Ataque -= Random.Range(1, 5);
-                judoca.JogPowerCards[judoca.PowerCardsAtivos[judoca.SelPowerCard]].Defesa -= Random.Range(3, 6);
-                judoca.JogPowerCards[judoca.PowerCardsAtivos[judoca.SelPowerCard]].ContraAtaque -= Random.Range(3, 6);
+                powerCard.Ataque -= Random.Range(1, 5);
+                powerCard.Defesa -= Random.Range(3, 6);
+                powerCard.ContraAtaque -= Random.Range(3, 6);
             }
             else
             {
-                judoca.JogPowerCards[judoca.PowerCardsAtivos[judoca.SelPowerCard]].Ataque -= Random.Range(3, 6);
-                judoca.JogPowerCards[judoca.PowerCardsAtivos[judoca.SelPowerCard]].Defesa -= Random.Range(1, 5);
-                judoca.JogPowerCards[judoca.PowerCardsAtivos[judoca.SelPowerCard]].ContraAtaque -= Random.Range(1, 5);
+                powerCard.Ataque -= Random.Range(3, 6);
+                powerCard.Defesa -= Random.Range(1, 5);
+                powerCard.ContraAtaque -= Random.Range(1, 5);
             }
 
-            if (judoca.JogPowerCards[judoca.PowerCardsAtivos[judoca.SelPowerCard]].Ataque < 5)
-                judoca.JogPowerCards[judoca.PowerCardsAtivos[judoca.SelPowerCard]].Ataque = 5;
+            if (powerCard.Ataque < 5)
+                powerCard.Ataque = 5;
 
-            if (judoca.JogPowerCards[judoca.PowerCardsAtivos[judoca.SelPowerCard]].Defesa < 5)
-                judoca.JogPowerCards[judoca.PowerCardsAtivos[judoca.SelPowerCard]].Defesa = 5;
+            if (powerCard.Defesa < 5)
+                powerCard.Defesa = 5;
 
-            if (judoca.JogPowerCards[judoca.PowerCardsAtivos[judoca.SelPowerCard]].ContraAtaque < 5)
-                judoca.JogPowerCards[judoca.PowerCardsAtivos[judoca.SelPowerCard]].ContraAtaque = 5;
+            if (powerCard.ContraAtaque < 5)
+                powerCard.ContraAtaque = 5;
 
 
         }

@@ -28,11 +28,11 @@ public class ClickCardRandori : MonoBehaviour, IPointerDownHandler
         {
             List<Collider2D> hoveredItems = new List<Collider2D>();
             Collider2D[] hovered = Physics2D.OverlapPointAll(Input.mousePosition);
-            var ethis = hovered.ToList();
+            var hoveredColliders = hovered.ToList();
 
             // Several checks can match one click, so a later matching block overrides an earlier
             // one.
-            if (ethis.FindIndex(x => x.name.Contains("Card0101")) != -1)
+            if (hoveredColliders.FindIndex(x => x.name.Contains("Card0101")) != -1)
             {
                 GameManager.Instancia.GetJudoca(0).SelPowerCard = 0;
                 PowerCard01.transform.Find("imgSel").gameObject.SetActive(true);
@@ -40,7 +40,7 @@ public class ClickCardRandori : MonoBehaviour, IPointerDownHandler
                 PowerCard03.transform.Find("imgSel").gameObject.SetActive(false);
             }
 
-            if (ethis.FindIndex(x => x.name.Contains("Card0102")) != -1)
+            if (hoveredColliders.FindIndex(x => x.name.Contains("Card0102")) != -1)
             {
                 GameManager.Instancia.GetJudoca(0).SelPowerCard = 1;
                 PowerCard02.transform.transform.Find("imgSel").gameObject.SetActive(true);
@@ -48,7 +48,7 @@ public class ClickCardRandori : MonoBehaviour, IPointerDownHandler
                 PowerCard03.transform.transform.Find("imgSel").gameObject.SetActive(false);
             }
 
-            if (ethis.FindIndex(x => x.name.Contains("Card0103")) != -1)
+            if (hoveredColliders.FindIndex(x => x.name.Contains("Card0103")) != -1)
             {
                 GameManager.Instancia.GetJudoca(0).SelPowerCard = 2;
                 PowerCard03.transform.transform.Find("imgSel").gameObject.SetActive(true);
@@ -56,7 +56,7 @@ public class ClickCardRandori : MonoBehaviour, IPointerDownHandler
                 PowerCard02.transform.transform.Find("imgSel").gameObject.SetActive(false);
             }
 
-            if (ethis.FindIndex(x => x.name.Contains("imgChange01")) != -1)
+            if (hoveredColliders.FindIndex(x => x.name.Contains("imgChange01")) != -1)
             {
                 Judoca player1 = GameManager.Instancia.GetJudoca(0);
                 // The card index in the selected slot moves forward to the next index, wrapping at
@@ -97,7 +97,7 @@ public class ClickCardRandori : MonoBehaviour, IPointerDownHandler
             }
 
             // Once the bout has ended, its last second shows the bow on the button but plays nothing.
-            if (ethis.FindIndex(x => x.name.Contains("imgSend01")) != -1 && GameManager.Instancia.isRandori)
+            if (hoveredColliders.FindIndex(x => x.name.Contains("imgSend01")) != -1 && GameManager.Instancia.isRandori)
             {
                 RandoriCard.Instancia.SendRandori(false);
             }

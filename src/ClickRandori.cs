@@ -41,9 +41,9 @@ public class ClickRandori : MonoBehaviour, IPointerDownHandler
             // The type options are matched against the UI objects under the pointer, while the
             // power cards and change button are matched against 2D colliders at the mouse
             // position.
-            var eEventData = eventData.hovered.ToList();
+            var hoveredUI = eventData.hovered.ToList();
 
-            if (eEventData.FindIndex(x => x.name.Contains("imgTipoRandori")) != -1)
+            if (hoveredUI.FindIndex(x => x.name.Contains("imgTipoRandori")) != -1)
             {
                 GameManager.Instancia.GetJudoca(0).TipoRandori = 'D';
                 CheckCard.SetActive(false);
@@ -51,7 +51,7 @@ public class ClickRandori : MonoBehaviour, IPointerDownHandler
             }
             // The name "imgTipoRandoriCard" also contains "imgTipoRandori", so a click on it runs
             // both blocks and ends on 'C'.
-            if (eEventData.FindIndex(x => x.name.Contains("imgTipoRandoriCard")) != -1)
+            if (hoveredUI.FindIndex(x => x.name.Contains("imgTipoRandoriCard")) != -1)
             {
                 GameManager.Instancia.GetJudoca(0).TipoRandori = 'C';
                 CheckCard.SetActive(true);

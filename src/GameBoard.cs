@@ -215,8 +215,8 @@ public class GameBoard : MonoBehaviourPunCallbacks
             return;
         }
 
-        Judoca ator = GameManager.Instancia.GetJudoca(0);
-        this.photonView.RPC("AjustaPlacar2RPC", RpcTarget.All, novoAtor, atorAtual, ator.Ippon, ator.Wazari, ator.Shido, ator.Faixa);
+        Judoca judoca = GameManager.Instancia.GetJudoca(0);
+        this.photonView.RPC("AjustaPlacar2RPC", RpcTarget.All, novoAtor, atorAtual, judoca.Ippon, judoca.Wazari, judoca.Shido, judoca.Faixa);
     }
 
     [PunRPC]
@@ -227,17 +227,17 @@ public class GameBoard : MonoBehaviourPunCallbacks
         // Only on the new player's screen: the others keep their place on theirs.
         SetJudocaPosInicioRPC(atorCorrente);
 
-        Judoca _athlete = GameManager.Instancia.GetJudoca(atorCorrente);
-        _athlete.Ippon = ippon;
-        _athlete.Wazari = wazari;
-        _athlete.Shido = shido;
-        _athlete.Faixa = faixa;
-        GameObject _panelScoreboard = GameManager.Instancia.GetPlacar(atorCorrente);
-        Color _corFaixa = GameManager.Instancia.GetCorFaixa(faixa);
-        _panelScoreboard.transform.Find("Ippon").Find("Ponto").GetComponent<Text>().text = _athlete.Ippon.ToString();
-        _panelScoreboard.transform.Find("Wazari").Find("Ponto").GetComponent<Text>().text = _athlete.Wazari.ToString();
-        _panelScoreboard.transform.Find("Shido").Find("Ponto").GetComponent<Text>().text = _athlete.Shido.ToString();
-        _panelScoreboard.transform.Find("Faixa").GetComponentInChildren<Image>().color = _corFaixa;
+        Judoca judoca = GameManager.Instancia.GetJudoca(atorCorrente);
+        judoca.Ippon = ippon;
+        judoca.Wazari = wazari;
+        judoca.Shido = shido;
+        judoca.Faixa = faixa;
+        GameObject placarObj = GameManager.Instancia.GetPlacar(atorCorrente);
+        Color color = GameManager.Instancia.GetCorFaixa(faixa);
+        placarObj.transform.Find("Ippon").Find("Ponto").GetComponent<Text>().text = judoca.Ippon.ToString();
+        placarObj.transform.Find("Wazari").Find("Ponto").GetComponent<Text>().text = judoca.Wazari.ToString();
+        placarObj.transform.Find("Shido").Find("Ponto").GetComponent<Text>().text = judoca.Shido.ToString();
+        placarObj.transform.Find("Faixa").GetComponentInChildren<Image>().color = color;
     }
 
     public void SetJudocaPosInicio(int atorAtual)
@@ -1747,11 +1747,11 @@ public class GameBoard : MonoBehaviourPunCallbacks
     public void CarregarRespostasPost()
     {
         var qtdemisturar = UnityEngine.Random.Range(5, 11);
-        var pPsai = Respostas.Count;
+        var qtdRespostas = Respostas.Count;
         for (int i = 0; i <= qtdemisturar; i++)
         {
-            int a = UnityEngine.Random.Range(0, pPsai);
-            int c = UnityEngine.Random.Range(0, pPsai);
+            int a = UnityEngine.Random.Range(0, qtdRespostas);
+            int c = UnityEngine.Random.Range(0, qtdRespostas);
             var b = Respostas[a];
             Respostas[a] = Respostas[c];
             Respostas[c] = b;

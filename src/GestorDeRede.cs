@@ -182,8 +182,8 @@ public class GestorDeRede : MonoBehaviourPunCallbacks
                         // Only a numeric value of exactly 1 keeps saving on. Any other number
                         // turns it off, and a value that throws while converting leaves SaveData
                         // true.
-                        Decimal school = System.Convert.ToDecimal( JsonConvert.DeserializeObject<Configuracao>(webRequest.downloadHandler.text).CfgVlrNum); 
-                        SaveData = (school == 1);   
+                        Decimal cfgVlrNum = System.Convert.ToDecimal( JsonConvert.DeserializeObject<Configuracao>(webRequest.downloadHandler.text).CfgVlrNum); 
+                        SaveData = (cfgVlrNum == 1);   
                     }
                     catch {
                         SaveData = true;
@@ -219,12 +219,12 @@ public class GestorDeRede : MonoBehaviourPunCallbacks
                 }
                 if (controle == "CAT")
                 {
-                    var teste = JsonConvert.DeserializeObject<List<CardCat>>(webRequest.downloadHandler.text);
+                    var listaCat = JsonConvert.DeserializeObject<List<CardCat>>(webRequest.downloadHandler.text);
                     // Sorting by CatIdf fixes the order that SetCategorias pairs with each area's
                     // comma-separated catqde list.
-                    teste.Sort((CardCat x, CardCat y) => { return x.CatIdf.CompareTo(y.CatIdf); });
+                    listaCat.Sort((CardCat x, CardCat y) => { return x.CatIdf.CompareTo(y.CatIdf); });
                     this.listaCategorias = new List<System.Tuple<int, int, string, string>>();
-                    teste.ForEach(item => this.listaCategorias.Add(new System.Tuple<int, int, string, string>(item.CatIdf, item.CatQde, item.CatDes, item.CatCor)));
+                    listaCat.ForEach(item => this.listaCategorias.Add(new System.Tuple<int, int, string, string>(item.CatIdf, item.CatQde, item.CatDes, item.CatCor)));
                     // The "?" category is always appended last, with id equal to the number of
                     // server categories (6 categories give id 6) and quantity 4. SetCategorias
                     // stops before it, so its quantity is never overwritten.
@@ -292,7 +292,7 @@ public class GestorDeRede : MonoBehaviourPunCallbacks
 		lista_fotos1.Add("avatar09");
 
 		_dropdownAvatar.options.Clear();  
-        List<Dropdown.OptionData> ListaAvatar = new List<Dropdown.OptionData>();
+        List<Dropdown.OptionData> opcoes = new List<Dropdown.OptionData>();
         int num = 0;
 		foreach (string fotos in lista_fotos1)
 		{
@@ -301,30 +301,30 @@ public class GestorDeRede : MonoBehaviourPunCallbacks
 			// and MudaNick parse those digits as the avatar number.
 			Sprite sprite = Resources.Load<Sprite>("Avatar/"+fotos);
 			Dropdown.OptionData item = new Dropdown.OptionData(fotos, sprite);
-			ListaAvatar.Add(item);
+			opcoes.Add(item);
 		}
 		//Adiciona na lista de opcoes e depois na tela do jogo
-		_dropdownAvatar.AddOptions(ListaAvatar); 
+		_dropdownAvatar.AddOptions(opcoes); 
 
 		//Adiciona as opcoes de nome de salas
 		_dropdownSala.options.Clear();  
-        ListaAvatar.Clear();
+        opcoes.Clear();
         for (int i = 1; i<= 3; i++)
         {
             Dropdown.OptionData item1 = new Dropdown.OptionData("AREA " + i.ToString().PadLeft(2,'0'));
-            ListaAvatar.Add(item1);
+            opcoes.Add(item1);
         }
-        _dropdownSala.AddOptions(ListaAvatar);
+        _dropdownSala.AddOptions(opcoes);
         
 		_dropdownClasse.options.Clear();  
-        ListaAvatar.Clear();
+        opcoes.Clear();
         // Position is significant: 0 Surpresa, 1 Infantil, 2 Juvenil, 3 Sênior. GetTimer and
         // GetTimerIppon map these indices.
-        ListaAvatar.Add(new Dropdown.OptionData("Surpresa"));
-        ListaAvatar.Add(new Dropdown.OptionData("Infantil")); 
-        ListaAvatar.Add(new Dropdown.OptionData("Juvenil"));
-        ListaAvatar.Add(new Dropdown.OptionData("Sênior"));
-        _dropdownClasse.AddOptions(ListaAvatar);
+        opcoes.Add(new Dropdown.OptionData("Surpresa"));
+        opcoes.Add(new Dropdown.OptionData("Infantil")); 
+        opcoes.Add(new Dropdown.OptionData("Juvenil"));
+        opcoes.Add(new Dropdown.OptionData("Sênior"));
+        _dropdownClasse.AddOptions(opcoes);
     }
     public void IncluirSala(string newSala)
     {
@@ -332,17 +332,17 @@ public class GestorDeRede : MonoBehaviourPunCallbacks
         // newSala.
         if (_dropdownSala.options.Count >= 3) return; 
         _dropdownSala.options.Clear();  
-        List<Dropdown.OptionData> ListaAvatar = new List<Dropdown.OptionData>();
-        ListaAvatar.Clear();
+        List<Dropdown.OptionData> opcoes = new List<Dropdown.OptionData>();
+        opcoes.Clear();
         for (int i = 1; i <= 2; i++)
         {
             Dropdown.OptionData item1 = new Dropdown.OptionData("AREA " + i.ToString().PadLeft(2, '0'));
-            ListaAvatar.Add(item1);
+            opcoes.Add(item1);
         }
         Dropdown.OptionData item2 = new Dropdown.OptionData(newSala);
-        ListaAvatar.Add(item2);
+        opcoes.Add(item2);
 
-        _dropdownSala.AddOptions(ListaAvatar);
+        _dropdownSala.AddOptions(opcoes);
     }
     public string GetCreateSala()
     {
@@ -595,13 +595,13 @@ public class GestorDeRede : MonoBehaviourPunCallbacks
 	{
         // emAndamento is not used here. Every client gives its own local player the "ID" that the
         // game reads, and a new board starts from the area's full stock.
-        var qdejog = PhotonNetwork.LocalPlayer.ActorNumber; 
+        var ator = PhotonNetwork.LocalPlayer.ActorNumber; 
         // Actor numbers above 4 use the player count instead.
-        if (qdejog > 4) qdejog = PhotonNetwork.PlayerList.Length; 
+        if (ator > 4) ator = PhotonNetwork.PlayerList.Length; 
 
-        Hashtable num = new Hashtable();
-        num.Add("ID", qdejog);
-        PhotonNetwork.LocalPlayer.CustomProperties = num;
+        Hashtable id = new Hashtable();
+        id.Add("ID", ator);
+        PhotonNetwork.LocalPlayer.CustomProperties = id;
         SetCategorias(GetNomeSala());
 
         PhotonNetwork.LoadLevel(nomeCena);

@@ -8,9 +8,9 @@ public class MaitaClick : MonoBehaviour, IPointerDownHandler
     public void OnPointerDown(PointerEventData eventData)
     {
         // Reacts only to a left mouse press made in this same frame.
-        bool isKey323Down = Input.GetKeyDown(KeyCode.Mouse0);
+        bool isMouse0Down = Input.GetKeyDown(KeyCode.Mouse0);
 
-        if (!isKey323Down) { return; }
+        if (!isMouse0Down) { return; }
 
         int i = eventData.hovered.ToList().FindIndex(x => x.name.Contains("Maita"));
 

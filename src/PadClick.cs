@@ -101,7 +101,7 @@ public class PadClick : MonoBehaviourPunCallbacks, IPointerDownHandler, IPointer
 
     public void OnPointerDown(PointerEventData eventData)
     {
-        bool isKey323Down = Input.GetKeyDown(KeyCode.Mouse0);
+        bool isMouse0Down = Input.GetKeyDown(KeyCode.Mouse0);
         bool Resp = true;
 
         // Each guard drops the click: no die rolled, a question open, a bout running, no cards
@@ -126,7 +126,7 @@ public class PadClick : MonoBehaviourPunCallbacks, IPointerDownHandler, IPointer
             return;
         }
 
-        if (!isKey323Down) { return; }
+        if (!isMouse0Down) { return; }
 
         if (eventData.clickCount > 1)
         {

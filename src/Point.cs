@@ -26,8 +26,8 @@ public class Point : MonoBehaviourPunCallbacks, IPointerDownHandler
             return;
         }
 
-        bool isKey323Down = Input.GetKeyDown(KeyCode.Mouse0);
-        if (isKey323Down)
+        bool isMouse0Down = Input.GetKeyDown(KeyCode.Mouse0);
+        if (isMouse0Down)
         {
             ativa = false;
             ChamaProximo();

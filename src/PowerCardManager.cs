@@ -133,9 +133,9 @@ public class PowerCardManager : MonoBehaviourPunCallbacks
 
         int PlayerId = (int)PhotonNetwork.LocalPlayer.CustomProperties["ID"];
 
-        bool meuCard = true;
+        bool other = true;
         if (PlayerId == RandoriCard.Instancia.Adversario01Ori || PlayerId == RandoriCard.Instancia.Adversario02Ori)
-            meuCard = false;
+            other = false;
 
 
         Judoca judoca = GameManager.Instancia.GetJudoca();
@@ -145,10 +145,10 @@ public class PowerCardManager : MonoBehaviourPunCallbacks
 
         for (int i = 0; i <= 2; i++)
         {
-            GameBoard.Instancia.CarregarImagem(judoca.JogPowerCards[cardsAtivos[i]].ImgNom, i, "CARDIMGNOMRANDORI01", meuCard);
+            GameBoard.Instancia.CarregarImagem(judoca.JogPowerCards[cardsAtivos[i]].ImgNom, i, "CARDIMGNOMRANDORI01", other);
         }
 
-        if(!meuCard)
+        if(!other)
         {
             if (judoca.SelPowerCard == 0)
                 PowerCard0101Randori.transform.Find("imgSel").gameObject.SetActive(true);
@@ -230,9 +230,9 @@ public class PowerCardManager : MonoBehaviourPunCallbacks
     {
         int PlayerId = (int)PhotonNetwork.LocalPlayer.CustomProperties["ID"];
 
-        bool meuCard = true;
+        bool other = true;
         if (PlayerId == RandoriCard.Instancia.Adversario02Ori)
-            meuCard = false;
+            other = false;
 
 
         Judoca judoca;
@@ -248,7 +248,7 @@ public class PowerCardManager : MonoBehaviourPunCallbacks
 
         for (int i = 0; i <= 2; i++)
         {
-            GameBoard.Instancia.CarregarImagem(judoca.JogPowerCards[cardsAtivos[i]].ImgNom, i, "CARDIMGNOMRANDORI02", meuCard);
+            GameBoard.Instancia.CarregarImagem(judoca.JogPowerCards[cardsAtivos[i]].ImgNom, i, "CARDIMGNOMRANDORI02", other);
         }
         
     }
@@ -419,13 +419,13 @@ public class PowerCardManager : MonoBehaviourPunCallbacks
             tex.Apply();
         }
 
-        bool Judo1meu = (judocaId == PlayerId);
+        bool JudoMeu = (judocaId == PlayerId);
         bool Judo01 = (judocaId == RandoriCard.Instancia.Adversario01Ori);
-        bool Judo2meu = (judocaId == RandoriCard.Instancia.Adversario02Ori);
-        bool MeuCard = (PlayerId == RandoriCard.Instancia.Adversario01Ori) || (PlayerId == RandoriCard.Instancia.Adversario02Ori);
+        bool Judo02 = (judocaId == RandoriCard.Instancia.Adversario02Ori);
+        bool SouAdversario = (PlayerId == RandoriCard.Instancia.Adversario01Ori) || (PlayerId == RandoriCard.Instancia.Adversario02Ori);
 
 
-        if ((Judo01 && !MeuCard) || Judo1meu)
+        if ((Judo01 && !SouAdversario) || JudoMeu)
         {
             CardPlay01.transform.Find("Panel").Find("ImgTecnica").GetComponent<RawImage>().texture = tex;
             CardPlay01.transform.Find("Power01").GetComponent<TextMeshProUGUI>().text = JsonConvert.DeserializeObject<string>(txt01);
@@ -433,7 +433,7 @@ public class PowerCardManager : MonoBehaviourPunCallbacks
             CardPlay01.transform.Find("Power03").GetComponent<TextMeshProUGUI>().text = JsonConvert.DeserializeObject<string>(txt03);
             CardPlay01.SetActive(true);
         }
-        if (Judo2meu && !MeuCard || MeuCard && !Judo1meu)
+        if (Judo02 && !SouAdversario || SouAdversario && !JudoMeu)
         {
             CardPlay02.transform.Find("Panel").Find("ImgTecnica").GetComponent<RawImage>().texture = tex;
             CardPlay02.transform.Find("Power01").GetComponent<TextMeshProUGUI>().text = JsonConvert.DeserializeObject<string>(txt01);

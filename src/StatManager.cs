@@ -174,8 +174,8 @@ public class StatManager : MonoBehaviourPunCallbacks
             statDet.GbJson = detalhe;
         }
 
-        var gdsStr = JsonConvert.SerializeObject(statDet);
-        photonView.RPC("AddDetRPC", RpcTarget.All, gdsStr, fim);
+        var statDetStr = JsonConvert.SerializeObject(statDet);
+        photonView.RPC("AddDetRPC", RpcTarget.All, statDetStr, fim);
     }
 
     [PunRPC]

@@ -150,8 +150,6 @@ public class CardManager : MonoBehaviourPunCallbacks
             GameManager.Instancia.SetMsg(true, "Index: " + GameCardIndex + " ERR: " + e.Message, 0);
         }
 
-        string message = "[" + cardIdf.ToString().PadLeft(3, '0') + "] " + GameBoard.Instancia.GetCategoriaDes(catidf);
-
         classeAux = GameBoard.Instancia.GetClasseDes(classe);
 
         // The raw category name is sent, not catidf, so a surprise category still shows its own
@@ -254,10 +252,10 @@ public class CardManager : MonoBehaviourPunCallbacks
                 Resposta02.transform.Find("Correto").GetComponent<Text>().text = Respostas[1].Correto;
                 Resposta03.transform.Find("Correto").GetComponent<Text>().text = Respostas[2].Correto;
                 Resposta04.transform.Find("Correto").GetComponent<Text>().text = Respostas[3].Correto;
-                GetImageResposta(Respostas[0].ImgNom, Resposta01, Convert.ToInt32(Respostas[0].CatIdf));
-                GetImageResposta(Respostas[1].ImgNom, Resposta02, Convert.ToInt32(Respostas[1].CatIdf));
-                GetImageResposta(Respostas[2].ImgNom, Resposta03, Convert.ToInt32(Respostas[2].CatIdf));
-                GetImageResposta(Respostas[3].ImgNom, Resposta04, Convert.ToInt32(Respostas[3].CatIdf));
+                GetImageResposta(Respostas[0].ImgNom, Resposta01, Respostas[0].CatIdf);
+                GetImageResposta(Respostas[1].ImgNom, Resposta02, Respostas[1].CatIdf);
+                GetImageResposta(Respostas[2].ImgNom, Resposta03, Respostas[2].CatIdf);
+                GetImageResposta(Respostas[3].ImgNom, Resposta04, Respostas[3].CatIdf);
                 Resposta01.transform.Find("Image").gameObject.SetActive(onoff);
                 Resposta02.transform.Find("Image").gameObject.SetActive(onoff);
                 Resposta03.transform.Find("Image").gameObject.SetActive(onoff);

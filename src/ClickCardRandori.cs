@@ -26,7 +26,6 @@ public class ClickCardRandori : MonoBehaviour, IPointerDownHandler
 
         if (Input.GetKeyDown(KeyCode.Mouse0))
         {
-            List<Collider2D> hoveredItems = new List<Collider2D>();
             Collider2D[] hovered = Physics2D.OverlapPointAll(Input.mousePosition);
             var hoveredColliders = hovered.ToList();
 

@@ -36,7 +36,6 @@ public class ClickRandori : MonoBehaviour, IPointerDownHandler
 
         if (Input.GetKeyDown(KeyCode.Mouse0))
         {
-            List<Collider2D> hoveredItems = new List<Collider2D>();
             Collider2D[] hovered = Physics2D.OverlapPointAll(Input.mousePosition);
             // The type options are matched against the UI objects under the pointer, while the
             // power cards and change button are matched against 2D colliders at the mouse

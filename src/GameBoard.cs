@@ -850,8 +850,7 @@ public class GameBoard : MonoBehaviourPunCallbacks
         {
             int j = UnityEngine.Random.Range(0, n);
             int k = UnityEngine.Random.Range(0, n);
-            GameCards aux = new GameCards();
-            aux = Cards[k];
+            GameCards aux = Cards[k];
             Cards[k] = Cards[j];
             Cards[j] = aux;
         }

@@ -333,7 +333,6 @@ public class GestorDeRede : MonoBehaviourPunCallbacks
         if (_dropdownSala.options.Count >= 3) return; 
         _dropdownSala.options.Clear();  
         List<Dropdown.OptionData> opcoes = new List<Dropdown.OptionData>();
-        opcoes.Clear();
         for (int i = 1; i <= 2; i++)
         {
             Dropdown.OptionData item1 = new Dropdown.OptionData("AREA " + i.ToString().PadLeft(2, '0'));
@@ -443,10 +442,10 @@ public class GestorDeRede : MonoBehaviourPunCallbacks
     public int GetTimerIppon()
     {
         // Integer division halves the time and drops any remainder: 9 gives 4.
-        if (this.GetClasse() == 1) return Convert.ToInt32(timeInf/2);
-        if (this.GetClasse() == 2) return Convert.ToInt32(timeJuv/2);
-        if (this.GetClasse() == 3) return Convert.ToInt32(timeSen/2);
-        return Convert.ToInt32(timeSurp/2);
+        if (this.GetClasse() == 1) return timeInf / 2;
+        if (this.GetClasse() == 2) return timeJuv / 2;
+        if (this.GetClasse() == 3) return timeSen / 2;
+        return timeSurp / 2;
     }
 
     public List<Tuple<int, int, string, string>> categorias()

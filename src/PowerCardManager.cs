@@ -255,9 +255,6 @@ public class PowerCardManager : MonoBehaviourPunCallbacks
 
     public void MostrarPowerCardRandori02(string imgStr, int pwcId, bool other, int catIdf)
     {
-        Judoca judoca = GameManager.Instancia.GetJudoca();
-        
-
         string dir = "";
 
         switch (catIdf)

@@ -83,7 +83,7 @@ public class ClickCardRandori : MonoBehaviour, IPointerDownHandler
                         contine = true;
                     }
                 }
-                // Configura o indice no player L1
+                // Configura o indice no player
                 player1.PowerCardsAtivos[GameManager.Instancia.GetJudoca(0).SelPowerCard] = aux;
 
                 // Refreshes both power card views and then reloads the randori cards for the

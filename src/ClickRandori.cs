@@ -85,7 +85,6 @@ public class ClickRandori : MonoBehaviour, IPointerDownHandler
 
             if (hovered.ToList().FindIndex(x => x.name.Contains("imgChange")) != -1)
             {
-                // L2
                 if (GameManager.Instancia.isRandori)
                 {
                     return;

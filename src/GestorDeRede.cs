@@ -378,14 +378,7 @@ public class GestorDeRede : MonoBehaviourPunCallbacks
 		// recall reads only the local cache and skips the network properties.
 		if (!recall)
 		{
-            try
-            {
-                num_avatar = (int)Array.Find(PhotonNetwork.PlayerList, x => x.ActorNumber == actorNumber).CustomProperties["Avatar"];
-            }
-            catch
-            {
-                num_avatar = this.AvatarJogadores[actorNumber-1];
-            }
+            num_avatar = GetAvatarNumber(actorNumber);
 		}
 		else
 		{

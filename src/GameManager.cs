@@ -524,13 +524,13 @@ public class GameManager : MonoBehaviourPunCallbacks
     }
 
     [PunRPC]
-    IEnumerator SetPlacarVerAtorRPC(string ponto, bool promover, int ator)
+    void SetPlacarVerAtorRPC(string ponto, bool promover, int ator)
     {
 
 		int atorAtual = (int)PhotonNetwork.LocalPlayer.CustomProperties ["ID"];
 
 		if (atorAtual != ator) {
-   			yield break;
+   			return;
 		}
 
 		bool respSurpresa = GameBoard.Instancia.respSurpresa;
@@ -603,7 +603,7 @@ public class GameManager : MonoBehaviourPunCallbacks
         }
 
         if (promoveJudoca == true) {
-            yield return new WaitForSeconds(0.5f);
+            Thread.Sleep(500);
 
             string arqImgFaixa = "Faixas/promocao";
             switch (judoca.Faixa)
@@ -632,7 +632,7 @@ public class GameManager : MonoBehaviourPunCallbacks
             }
             ponto = "FAIXA" + arqImgFaixa;
 
-            yield return new WaitForSeconds(1);
+            Thread.Sleep(1000);
             SoundManager.Instancia.PlaySound("OMEDETO", 0);
                    
         }

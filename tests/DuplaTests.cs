@@ -104,6 +104,7 @@ public class DuplaTests
         bia.Esperar("som: perdedor", marcaBia);
         Assert.DoesNotContain("som: perdedor", ana.Linhas);
         dupla.Servidor.Esperar("stats: gamestat/updatedatafim GbIdf=1");
+        Assert.Contains(dupla.Servidor.Linhas, l => l.StartsWith("stats: gamestatdet/create ") && l.Contains("FAIXAFaixas/promocaoazul-F2"));
     }
 
     /// <summary>Ana walks until her move ends on Bia's tile; Bia plays between.</summary>
